@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+
+[Serializable]
+public class IDQuantityRecord 
+{
+	public string ItemID;
+	public int Quantity;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Objective  {
+	public string Title;
+	public string Description;
+
+}
