@@ -44,8 +44,8 @@ public class BuildingData : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        // Created in Start, so the list is null for code that reads it earlier.
-        this.TilesOfTheBuilding = new List<GridPointData>();
+        // The tiles its Placeable covers, shared from Start on; the list is null for code that reads it earlier.
+        this.TilesOfTheBuilding = GetComponent<Placeable>().pointsOccubiedByEntity;
 	}
 	
 	// Update is called once per frame

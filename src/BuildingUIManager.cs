@@ -36,7 +36,7 @@ public class BuildingUIManager : MonoBehaviour {
 	{
 		if (e is Storage) {
 			Storage S =(Storage)e;
-			Text[] textFields = InventoryUI.GetComponentsInChildren<Text> ();
+			Text[] textFields = InventoryUI.GetComponentsInChildren<Text> (true);
 
 			for (int i = 0; i < textFields.Length; i++) {
 				textFields [i].text = "0";

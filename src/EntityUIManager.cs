@@ -155,7 +155,7 @@ public class EntityUIManager : MonoBehaviour
                 imgCraftItem.sprite = currentEntity.GetComponent<Machinery>().GetMachineCraftItemSprite();
 
                 // Raw items get no info button, just as raw ingredients get no drill-down below.
-                if (ItemDB.instance.getItemByID(currentMachinery.GetMachineCurrentItem()).itemType != EItemType.Raw)
+                if (ItemDB.instance.getItemByID(currentMachinery.GetMachineCurrentItem()).itemType != ItemType.RawResource)
                 {
                     BtnItemInfoDisplay.gameObject.SetActive(true);
                 }
@@ -338,7 +338,7 @@ public class EntityUIManager : MonoBehaviour
                 // Slots are reused, so handlers from the previously shown item are removed.
                 btn.onClick.RemoveAllListeners();
 
-                if (ItemDB.instance.getItemByID(item.Ingredients[i].ItemID).itemType == EItemType.Raw)
+                if (ItemDB.instance.getItemByID(item.Ingredients[i].ItemID).itemType == ItemType.RawResource)
                 {
                     btn.gameObject.SetActive(false);
                 }

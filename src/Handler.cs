@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Gamelogic.Grids;
 
     /// <summary>
     /// Arm that picks an item up from the tile behind it and drops it on the tile in front, moving

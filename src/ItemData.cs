@@ -120,7 +120,7 @@ public class ItemData : MonoBehaviour {
 	public float CalculateCost() {
 		// Cost recurses through ingredients down to raw BuyPrice, so recipes must not form a cycle
 		// or the recursion never ends.
-		if (itemType == ItemType.kRaw) {
+		if (itemType == ItemType.RawResource) {
 			return BuyPrice;
 		}
 		float cost = 0;
@@ -143,7 +143,7 @@ public class ItemData : MonoBehaviour {
 
 	public float CalculateDifficulty () {
 		// Raw items count as difficulty 1 here, whereas CalculateTimeCost counts them as 0.
-		if (itemType == ItemType.kRaw) {
+		if (itemType == ItemType.RawResource) {
 			return 1;
 		}
 		float diff = 0; 
@@ -161,7 +161,7 @@ public class ItemData : MonoBehaviour {
 	}
 
 	public float CalculateTimeCost() {
-		if (itemType == ItemType.kRaw) {
+		if (itemType == ItemType.RawResource) {
 			return 0;
 		}
 		float tc = 0; 

@@ -29,7 +29,7 @@ public class ResearchLab : Machinery {
 		{
 			Animator anim = null;
 			// The animator is driven only for constant-rotation placeables.
-			if(MyPlaceable.RotationMode == Placeable.RotatingMode.Constant)
+			if(MyPlaceable.RotationMode == MachineSpriteRotationMode.NoRotation)
 			{
 				anim = GetComponentInChildren<Animator>();
 				

@@ -80,24 +80,6 @@ public class GameDataState
 	public float TimeScaleState;
 }
 [Serializable]
-public class GridState
-{
-	public string Name;
-	public bool isConnection,ownedByPlayer,isWall,IsLocked;
-	public WallPosition WallPositionInGrid;
-	public int XIndex;
-	public int YIndex;
-}
-
-[Serializable]
-public class StorageState : MachineryState
-{
-	public List<StorageSlot> storageContent;
-
-	public string lastHandledItem;
-	public string SelectedItem;
-}
-[Serializable]
 public class ConveyorState: PlaceableEntityState
 {}
 [Serializable]

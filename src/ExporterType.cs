@@ -1,0 +1,6 @@
+public enum ExporterType
+{
+	Exporter,
+	Terminator,
+	GlobalInventoryInput
+}

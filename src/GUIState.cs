@@ -1,0 +1,6 @@
+public enum GUIState
+{
+	None,
+	Layout,
+	Entites
+}

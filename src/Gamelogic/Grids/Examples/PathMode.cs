@@ -1,0 +1,9 @@
+namespace Gamelogic.Grids.Examples
+{
+	public enum PathMode
+	{
+		GridPath,
+		EuclideanPath,
+		WeightedPath
+	}
+}

@@ -1,0 +1,6 @@
+public enum HandlerCoroutineState
+{
+	FirstStage,
+	SecondStage,
+	ThirdStage
+}

@@ -1,0 +1,7 @@
+public enum ItemType
+{
+	RawResource,
+	Intermediate,
+	FinishedProduct,
+	Special
+}

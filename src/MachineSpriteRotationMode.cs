@@ -1,0 +1,8 @@
+public enum MachineSpriteRotationMode
+{
+	NoRotation,
+	SimpleRotation,
+	SpriteSelection,
+	HorizontalVerticalMode,
+	AutoRotate
+}

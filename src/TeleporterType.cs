@@ -1,0 +1,5 @@
+public enum TeleporterType
+{
+	Sender,
+	Reciever
+}

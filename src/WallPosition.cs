@@ -1,0 +1,12 @@
+public enum WallPosition
+{
+	None,
+	North,
+	South,
+	East,
+	West,
+	NorthEastCorner,
+	NorthWestCorner,
+	SouthEastCorner,
+	SouthWestCorner
+}
