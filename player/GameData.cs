@@ -286,7 +286,9 @@ public static class GameData
 		GameObject go = Host.CreatePrefab(id);
 		go.layer = LayerMask.NameToLayer("Item");
 		go.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(id);
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+		// 0.34 rather than 0.3: a belt reaches an item on its lane only while its 0.35 circle touches the box, and
+		// a 0.3 box leaves a gap between two belts that a 1/60 s step does not cross.
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.34f, 0.34f);
 		ItemData item = go.AddComponent<ItemData>();
 		item.ID = id;
 		item.Name = (string)row[1];

@@ -12,7 +12,9 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameScene
 {
-	const int MapSize = 110;
+	// Three blocks a row fit in 110 tiles; the fourth row reaches row 109, whose walls look one row further up
+	const int MapWidth = 110;
+	const int MapHeight = 112;
 	const int UnlockButtonCount = 12;
 	const int LoanSlots = 3;
 	const int GlobalInventorySlotCount = 16;
@@ -56,8 +58,8 @@ public static class GameScene
 		GameData.Fill(pool);
 
 		GameMapManager_2d map = Kit.Obj("GridRoot").AddComponent<GameMapManager_2d>();
-		map.gridWidth = MapSize;
-		map.gridHeight = MapSize;
+		map.gridWidth = MapWidth;
+		map.gridHeight = MapHeight;
 		GameData.Fill(map);
 		// The view starts on block 7, the middle block of the third row
 		cameraObject.transform.position = BlockCenter(map, 7) + new Vector3(0, 0, -10);
@@ -105,7 +107,7 @@ public static class GameScene
 	{
 		if (blockMap == null)
 		{
-			RectGrid<GameObject> grid = RectGrid<GameObject>.Rectangle(MapSize, MapSize);
+			RectGrid<GameObject> grid = RectGrid<GameObject>.Rectangle(MapWidth, MapHeight);
 			blockMap = new RectMap(new Vector2(1, 1)).WithWindow(mapManager.ScreenRect).AlignMiddleCenter(grid).To3DXY();
 		}
 		return blockMap[new RectPoint(5 + 35 * (block % 3) + 15, 5 + 28 * (block / 3) + 10)];
@@ -223,7 +225,10 @@ public static class GameScene
 		c.GlobalInventorySlots = new Transform[GlobalInventorySlotCount];
 		for (int i = 0; i < GlobalInventorySlotCount; i++)
 		{
-			c.GlobalInventorySlots[i] = Slot("Slot" + i, inventory, -900 + 110 * i, 0).transform;
+			// The quantity is the slot's own text, found while the panel is still hidden
+			Text slot = Txt("Slot" + i, inventory, -900 + 110 * i, 0);
+			Kit.Image("imgItemSpt", slot.transform);
+			c.GlobalInventorySlots[i] = slot.transform;
 		}
 
 		Transform objectivePanel = Kit.UI("ObjectivePanel", sub, 1920, 120);
@@ -239,7 +244,10 @@ public static class GameScene
 		Placeable entity = entityDB.getEntityByID(id);
 		GameObject prefab = entity.gameObject;
 		Button button = Btn(id + "Button", parent, entity.Name, onClick ?? (() => gui.BuildHouse(prefab)), x, y);
-		button.image.sprite = entity.Icon;
+		if (onClick == null)
+		{
+			button.image.sprite = entity.Icon;
+		}
 		Image badge = Kit.Image("Badge", button.transform, Kit.Sprite("badge"));
 		badge.transform.localPosition = new Vector3(40, 40, 0);
 		quantity = Kit.Text("txtQuantity", badge.transform);
@@ -325,6 +333,7 @@ public static class GameScene
 		{
 			// The label comes first, so the slot's text lookup finds it and not the button's
 			Image slot = Kit.Image("ImgIng" + i, ingredients);
+			e.imgIngredients[i] = slot;
 			slot.transform.localPosition = new Vector3(-150, 40 - 45 * i, 0);
 			Txt("txtIngredient", slot.transform, 120, 0);
 			Image drillImage = Kit.Image("Button", slot.transform, Kit.Sprite("info"));
@@ -514,7 +523,6 @@ public static class GameScene
 			Image slot = Kit.Image("ImgIng" + i, ingredients);
 			slot.transform.localPosition = new Vector3(-100, 30 - 25 * i, 0);
 			Txt("Text", slot.transform, 100, 0);
-			slot.gameObject.SetActive(false);
 		}
 		Kit.Image("imgLocked", itemUIPrefab, Kit.Sprite("lock")).gameObject.SetActive(false);
 		return itemUIPrefab;

@@ -58,7 +58,8 @@ public static class MenuScene
 		m.txtSaveLoadMenuTitle = Kit.Text("Title", sub, "Save Game");
 		Image input = Kit.Image("InputSaveFileName", sub, Kit.Sprite("input"));
 		m.inputSaveFileName = input.gameObject.AddComponent<InputField>();
-		RectTransform records = Kit.UI("Records", sub, 400, 500);
+		// The list stays outside the sub menu: MainMenuManager fills it while the sub menu is hidden
+		RectTransform records = Kit.UI("SaveFileRecords", root, 400, 500);
 		ScrollRect recordsScroll = records.gameObject.AddComponent<ScrollRect>();
 		m.SaveFileRecordParent = Kit.UI("Content", records, 400, 0);
 		recordsScroll.content = m.SaveFileRecordParent;

@@ -306,9 +306,9 @@ public class EntityUIManager : MonoBehaviour
 
     public void BtnShowItemInfo()
     {
-        LoadItemInfoPanelWithData(currentMachinery.GetMachineCurrentItem());
-
         ItemInfoPanel.gameObject.SetActive(true);
+
+        LoadItemInfoPanelWithData(currentMachinery.GetMachineCurrentItem());
     }
 
     /// <summary>

@@ -82,9 +82,9 @@ public class MainMenuManager : MonoBehaviour {
 		{
 			RectTransform newPathRecordTrans = Instantiate(SaveFileRecordPrefab);
 			newPathRecordTrans.SetParent (SaveFileRecordParent, false);
-			// The display name is the text between the last backslash and the last dot, so
-			// "C:\Saves\Game1.sav" shows as "Game1". Only a backslash counts as a separator.
-			int startIndex = filePath.LastIndexOf ('\\') + 1;
+			// The display name is the text between the last directory separator and the last dot, so
+			// "C:\Saves\Game1.sav" shows as "Game1".
+			int startIndex = filePath.LastIndexOf (Path.DirectorySeparatorChar) + 1;
 			int stopIndex = filePath.LastIndexOf ('.');
 
 			//set button action
@@ -98,7 +98,7 @@ public class MainMenuManager : MonoBehaviour {
 	{
 		currentSelectedSaveRecordPath = path;
 		
-		int startIndex = path.LastIndexOf ('\\') + 1;
+		int startIndex = path.LastIndexOf (Path.DirectorySeparatorChar) + 1;
 		int stopIndex = path.LastIndexOf ('.');
 		
 		currentSelectedSaveRecordFileNameOnly = path.Substring(startIndex, stopIndex - startIndex);

@@ -34,11 +34,11 @@ public class StoragePanelManager : MonoBehaviour {
 	{
 		// Keeps a reference to the caller's list, not a copy.
 		currentContent = storageContent;
-		//update content
-		UpdateContent ();
-
 		//set that panel to active
 		instance.gameObject.SetActive (true);
+
+		//update content
+		UpdateContent ();
 
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: orthographic Camera and Screen (1920x1080).
+// Stand-in for the Unity engine: Camera (orthographic or perspective view) and Screen (1920x1080).
 namespace UnityEngine
 {
 	public static class Screen

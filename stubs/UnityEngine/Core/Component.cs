@@ -24,6 +24,7 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
 		public void SendMessageUpwards(string methodName) { go.SendMessageUpwards(methodName); }

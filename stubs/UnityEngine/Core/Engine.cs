@@ -16,18 +16,13 @@ namespace UnityEngine
 		readonly Type type;
 		readonly Dictionary<string, MethodInfo[]> named = new Dictionary<string, MethodInfo[]>();
 		public readonly MethodInfo Awake, OnEnable, OnDisable, Start, Update, LateUpdate, OnGUI, OnDestroy;
-		public readonly MethodInfo OnMouseEnter, OnMouseOver, OnMouseExit, OnMouseDown, OnMouseUp, OnMouseUpAsButton, OnMouseDrag;
-		public readonly bool hostFrame, mouse, monoBehaviour;
+		public readonly bool hostFrame;
 
 		TypeMessages(Type t)
 		{
 			type = t;
-			monoBehaviour = typeof(MonoBehaviour).IsAssignableFrom(t);
 			Awake = Find("Awake"); OnEnable = Find("OnEnable"); OnDisable = Find("OnDisable"); Start = Find("Start");
 			Update = Find("Update"); LateUpdate = Find("LateUpdate"); OnGUI = Find("OnGUI"); OnDestroy = Find("OnDestroy");
-			OnMouseEnter = Find("OnMouseEnter"); OnMouseOver = Find("OnMouseOver"); OnMouseExit = Find("OnMouseExit");
-			OnMouseDown = Find("OnMouseDown"); OnMouseUp = Find("OnMouseUp"); OnMouseUpAsButton = Find("OnMouseUpAsButton"); OnMouseDrag = Find("OnMouseDrag");
-			mouse = OnMouseEnter != null || OnMouseOver != null || OnMouseExit != null || OnMouseDown != null || OnMouseUp != null || OnMouseUpAsButton != null || OnMouseDrag != null;
 			MethodInfo hf = t.GetMethod("HostFrame", BindingFlags.NonPublic | BindingFlags.Instance);
 			hostFrame = hf != null && hf.DeclaringType != typeof(Component);
 		}
@@ -71,7 +66,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> lateUpdaters = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> guiers = new List<MonoBehaviour>();
 		static readonly List<Component> hostFramers = new List<Component>();
-		internal static readonly List<Component> mouseReceivers = new List<Component>();
 		static readonly List<Object> destroyQueue = new List<Object>();
 		internal static bool building;
 		static int garbage;
@@ -79,7 +73,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			objects.Clear(); byType.Clear(); assignable.Clear(); startPending.Clear();
-			updaters.Clear(); lateUpdaters.Clear(); guiers.Clear(); hostFramers.Clear(); mouseReceivers.Clear();
+			updaters.Clear(); lateUpdaters.Clear(); guiers.Clear(); hostFramers.Clear();
 			destroyQueue.Clear();
 			building = false; garbage = 0;
 			Coroutines.Reset();
@@ -108,7 +102,6 @@ namespace UnityEngine
 				if (c.msgs.OnGUI != null) guiers.Add(mb);
 			}
 			if (c.msgs.hostFrame) hostFramers.Add(c);
-			if (c.msgs.mouse) mouseReceivers.Add(c);
 			if (c is Collider2D c2) Physics2D.Register(c2);
 			if (c is Collider c3) Physics.Register(c3);
 		}
@@ -438,7 +431,6 @@ namespace UnityEngine
 			lateUpdaters.RemoveAll(c => c.destroyed);
 			guiers.RemoveAll(c => c.destroyed);
 			hostFramers.RemoveAll(c => c.destroyed);
-			mouseReceivers.RemoveAll(c => c.destroyed);
 			startPending.RemoveAll(c => c.destroyed);
 		}
 

@@ -30,6 +30,7 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return trans; } }
+		public GameObject gameObject { get { return this; } }
 		internal void ReplaceTransform(Transform t) { trans = t; }
 
 		public string tag { get; set; } = "Untagged";
@@ -117,10 +118,12 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 
-		public T[] GetComponentsInChildren<T>()
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> list = new List<T>();
-			CollectInChildren(list, false);
+			CollectInChildren(list, includeInactive);
 			return list.ToArray();
 		}
 
@@ -140,26 +143,22 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
-			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver && activeInHierarchy)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
 
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null); }
 
-		void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		public void SendMessageUpwards(string methodName, object value)
 		{
 			bool received = false;
 			for (Transform t = trans; t != null; t = t.parentInternal)
 			{
 				received |= Engine.Send(t.gameObject, methodName, value);
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-			{
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
+			if (!received && activeInHierarchy) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

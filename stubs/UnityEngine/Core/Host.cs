@@ -125,20 +125,11 @@ namespace UnityEngine
 				if (now != null) Engine.Send(now, "OnMouseEnter", null);
 			}
 			if (now != null) Engine.Send(now, "OnMouseOver", null);
-			if (Input.GetMouseButtonDown(0) && now != null)
-			{
-				pressedOn = now;
-				Engine.Send(now, "OnMouseDown", null);
-			}
-			else if (Input.GetMouseButton(0) && pressedOn != null)
-			{
-				Engine.Send(pressedOn, "OnMouseDrag", null);
-			}
+			if (Input.GetMouseButtonDown(0)) pressedOn = now;
 			if (Input.GetMouseButtonUp(0) && pressedOn != null)
 			{
 				GameObject p = pressedOn;
 				pressedOn = null;
-				Engine.Send(p, "OnMouseUp", null);
 				if (p == now) Engine.Send(p, "OnMouseUpAsButton", null);
 			}
 		}
@@ -396,7 +387,7 @@ namespace UnityEngine
 				string d = c.destroyed ? null : c.HostDescribe();
 				if (d != null) sb.Append(" | ").Append(d);
 			}
-			Print(sb.ToString());
+			Print(sb.ToString().Replace("\r", "").Replace("\n", "\\n"));
 			foreach (Transform child in go.transform.children) Describe(child.gameObject);
 		}
 	}

@@ -94,13 +94,6 @@ namespace UnityEngine
 
 		internal static void SetLayer(int index, string name) { names[index] = name; }
 
-		int mask;
-
-		public int value { get { return mask; } set { mask = value; } }
-
-		public static implicit operator int(LayerMask m) { return m.mask; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
-
 		public static int NameToLayer(string layerName)
 		{
 			for (int i = 0; i < names.Length; i++)

@@ -151,7 +151,7 @@ namespace UnityEngine
 				c.box = r;
 				c.indexed = true;
 				c.cx0 = Cell(r.xMin); c.cy0 = Cell(r.yMin); c.cx1 = Cell(r.xMax); c.cy1 = Cell(r.yMax);
-				c.big = (long)(c.cx1 - c.cx0 + 1) * (c.cy1 - c.cy0 + 1) > MaxCells;
+				c.big = ((double)c.cx1 - c.cx0 + 1) * ((double)c.cy1 - c.cy0 + 1) > MaxCells;
 				if (c.big) { bigOnes.Add(c); continue; }
 				for (int x = c.cx0; x <= c.cx1; x++)
 				{
@@ -178,7 +178,7 @@ namespace UnityEngine
 			stamp++;
 			List<Collider2D> found = new List<Collider2D>();
 			int x0 = Cell(xMin), y0 = Cell(yMin), x1 = Cell(xMax), y1 = Cell(yMax);
-			if (((long)x1 - x0 + 1) * ((long)y1 - y0 + 1) > cells.Count)
+			if (((double)x1 - x0 + 1) * ((double)y1 - y0 + 1) > cells.Count)
 			{
 				foreach (Collider2D c in all)
 				{

@@ -66,8 +66,6 @@ namespace UnityEngine
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
 		/// <summary>A float in [min, max], both ends included.</summary>
-		public static float Range(float min, float max) { return min + (max - min) * value; }
-
-		public static float value { get { return (float)(rng.Next(0, 0x1000001) / (double)0x1000000); } }
+		public static float Range(float min, float max) { return min + (max - min) * (float)(rng.Next(0, 0x1000001) / (double)0x1000000); }
 	}
 }
