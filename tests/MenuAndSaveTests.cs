@@ -238,12 +238,13 @@ public class MenuAndSaveTests : IDisposable
 		Save("Older");
 		Run("key Escape", "press WorldCanvas/UnlockButton6", "key Escape");
 		Save("Newer");
+		int research = GameDataManager.instance.ResearchPoints;
 		MainMenu();
 		Run("press " + Panel + "LoadButton", "press " + Record);
 
 		Assert.Equal("Newer", Label(Record + "/Text"));
 		Assert.Equal("Money: 30000", Label(Sub + "Money"));
-		Assert.Equal("Research: 0", Label(Sub + "Research"));
+		Assert.Equal("Research: " + research, Label(Sub + "Research"));
 		Sprite shot = Host.Find(Sub + "ScreenShot").GetComponent<Image>().sprite;
 		Assert.Equal(Screen.width, shot.bounds.size.x * shot.pixelsPerUnit, 2);
 	}
@@ -268,7 +269,7 @@ public class MenuAndSaveTests : IDisposable
 		Host.Find("SteamChecker").SetActive(false);
 		Run("press " + Panel + "LoadButton", "press " + Record, "press " + Sub + "SaveLoadButton", "frames 30");
 
-		Assert.Equal("Game", Scene);
+		Assert.True("Game" == Scene, output.ToString());
 		Assert.Equal(money, GameDataManager.instance.Money);
 		Assert.Equal(new[] { 7, 6 }, GameDataManager.instance.CurrentUnlockedBlocks);
 		Assert.Equal(placed, Placed());
