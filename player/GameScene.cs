@@ -170,6 +170,11 @@ public static class GameScene
 		c.MachineButton1 = Btn("MachineButton1", bar, "Production", c.ToogleMachineryPanel1, -650, 0);
 		c.MachineButton2 = Btn("MachineButton2", bar, "Special", c.ToogleMachineryPanel2, -500, 0);
 		c.MachineButton3 = Btn("MachineButton3", bar, "Storage", c.ToogleMachineryPanel3, -350, 0);
+		// A machine panel also brings the pointer back from layout mode to placing entities
+		foreach (Button b in new[] { c.MachineButton1, c.MachineButton2, c.MachineButton3 })
+		{
+			b.onClick.AddListener(() => gui.SetGuiMode("Entities"));
+		}
 		c.LoanButton = Btn("LoanButton", bar, "Loans", c.ToogleLoanPanel, -200, 0);
 		Lock(c.LoanButton);
 		c.GlobalInventoryButton = Btn("GlobalInventoryButton", bar, "Global Inventory", c.ToogleGlobalInventoryPanel, -50, 0);

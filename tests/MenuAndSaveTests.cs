@@ -161,9 +161,11 @@ public class MenuAndSaveTests : IDisposable
 		Assert.False(Active(Menu));
 		Assert.Equal(2.5f, Time.timeScale);
 
-		OverlayPanelManager.instance.gameObject.SetActive(true);
-		Run("key Escape");
+		// While the overlay is open, Escape closes it and leaves the pause menu alone
+		Run("press Canvas/ControlBar/ItemDBButton", "key Escape");
 		Assert.False(Active(Menu));
+		Assert.False(Active("Canvas/OverlayPanel"));
+		Assert.Equal(2.5f, Time.timeScale);
 	}
 
 	[Fact]
@@ -259,17 +261,18 @@ public class MenuAndSaveTests : IDisposable
 		Assert.Equal(2, placed.Length);
 		Run("key Escape");
 		Save("Game1");
-		Run("key Escape", "press Canvas/ControlBar/SubButtonsPanel/MachinesPanel1/SmelterButton", "mouse 10.5 15.5", "frames 2", "click", "click 1", "key Escape");
+		Run("key Escape", "mouse 2.5 17.5", "key Space", "key R", "click", "click 1", "key Escape");
 		Save("Game1");
 		Run("press " + Box + "YesButton", "frames 2");
 		int money = GameDataManager.instance.Money;
 		placed = Placed();
+		Assert.Contains("Conveyor(57, 73)West", placed);
 
 		Run("press " + Panel + "QuitToMainMenuButton", "press " + Box + "YesButton");
 		Host.Find("SteamChecker").SetActive(false);
-		Run("press " + Panel + "LoadButton", "press " + Record, "press " + Sub + "SaveLoadButton", "frames 30");
+		Run("frames 1", "press " + Panel + "LoadButton", "press " + Record, "press " + Sub + "SaveLoadButton", "frames 30");
 
-		Assert.True("Game" == Scene, output.ToString());
+		Assert.Equal("Game", Scene);
 		Assert.Equal(money, GameDataManager.instance.Money);
 		Assert.Equal(new[] { 7, 6 }, GameDataManager.instance.CurrentUnlockedBlocks);
 		Assert.Equal(placed, Placed());
@@ -278,7 +281,7 @@ public class MenuAndSaveTests : IDisposable
 
 	static string[] Placed()
 	{
-		return GameObject.FindObjectsOfType<Placeable>().Select(p => p.ID + p.PositionInGrid).OrderBy(s => s).ToArray();
+		return GameObject.FindObjectsOfType<Placeable>().Select(p => p.ID + p.PositionInGrid + p.EntityDirection).OrderBy(s => s).ToArray();
 	}
 
 	[Fact]

@@ -59,5 +59,10 @@ namespace UnityEngine
 			Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			return new Ray(origin, orthographic ? transform.forward : origin - transform.position);
 		}
+
+		internal override string HostDescribe()
+		{
+			return "Camera size=" + orthographicSize + " enabled=" + enabled;
+		}
 	}
 }

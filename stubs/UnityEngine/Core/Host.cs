@@ -134,21 +134,44 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A scene object by its path of names from a scene root, active or not.</summary>
+		/// <summary>A scene object by its path of names from a scene root, active or not. Among same-named
+		/// children an active one is taken first; "name[n]" (also for a root) takes the n-th active one.</summary>
 		public static GameObject Find(string path)
 		{
 			if (string.IsNullOrEmpty(path)) return null;
 			path = path.Trim('/');
 			int slash = path.IndexOf('/');
 			string first = slash < 0 ? path : path.Substring(0, slash);
+			int n = 1, open = first.LastIndexOf('[');
+			bool indexed = open > 0 && first.EndsWith("]") && int.TryParse(first.Substring(open + 1, first.Length - open - 2), out n);
+			if (indexed) first = first.Substring(0, open);
 			foreach (GameObject root in Engine.SceneRoots())
 			{
-				if (root.name != first) continue;
+				if (root.name != first || indexed && (!root.activeInHierarchy || --n > 0)) continue;
 				if (slash < 0) return root;
-				Transform t = root.transform.Find(path.Substring(slash + 1));
+				Transform t = root.transform;
+				foreach (string part in path.Substring(slash + 1).Split('/'))
+				{
+					if (t != null && part.Length > 0) t = Child(t, part);
+				}
 				if (t != null) return t.gameObject;
 			}
 			return null;
+		}
+
+		static Transform Child(Transform t, string name)
+		{
+			int n = 1, open = name.LastIndexOf('[');
+			bool indexed = open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n);
+			if (indexed) name = name.Substring(0, open);
+			Transform inactive = null;
+			foreach (Transform c in t.children)
+			{
+				if (c.destroyed || c.go.name != name) continue;
+				if (c.go.activeInHierarchy && --n == 0) return c;
+				if (inactive == null && !indexed) inactive = c;
+			}
+			return inactive;
 		}
 
 		static string PathOf(GameObject go)
