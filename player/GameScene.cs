@@ -191,6 +191,10 @@ public static class GameScene
 		MachineButton(p1, entityDB, gui, info, EntityDB.IntermediateAssemblyID, -320, 0, false, out c.txtIntermediateQuantity);
 		MachineButton(p1, entityDB, gui, info, EntityDB.ProductMakerID, -200, 0, false, out c.txtMakerQuantity);
 		MachineButton(p1, entityDB, gui, info, EntityDB.ResearchLabID, -80, 0, false, out c.txtResearchLabQuantity);
+		// The miner has no stock text in MainControlsManager, so its badge stays hidden
+		Text minerQuantity;
+		MachineButton(p1, entityDB, gui, info, "Miner", 40, 0, false, out minerQuantity);
+		minerQuantity.transform.parent.gameObject.SetActive(false);
 
 		Transform p2 = Kit.UI("MachinesPanel2", sub, 1920, 120);
 		c.MachinesPanel2 = p2.gameObject;

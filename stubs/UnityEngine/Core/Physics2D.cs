@@ -110,7 +110,7 @@ namespace UnityEngine
 			c.registered = false;
 			colliderCount--;
 			Remove(c);
-			all.Remove(c);
+			all.RemoveAt(all.FindIndex(x => ReferenceEquals(x, c)));
 		}
 
 		internal static void MarkDirty(Collider2D c)
