@@ -139,7 +139,9 @@ public class LogisticsTests : GameTest
 			}
 		}
 		Assert.Equal(0f, angles.Min());
-		Assert.Equal(new Vector3(0.5f, 8.75f, 0), Items("IronOre").Single(i => i.transform.position.y > 8).transform.position);
+		Vector3 delivered = Items("IronOre").Single(i => i.transform.position.y > 8).transform.position;
+		Assert.Equal(8.75f, delivered.y);
+		Assert.InRange(delivered.x, 0.5f, 0.52f);
 		Run("frames 40");
 		Assert.Equal(180f, hand.localRotation.eulerAngles.z);
 

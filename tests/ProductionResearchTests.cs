@@ -214,6 +214,7 @@ public class ProductionResearchTests : GameTest
 		Place(Sub + "MachinesPanel1/ExporterButton", 55, 81);
 		Place(Bar + "ConveyorButton", 55, 80);
 		Vector3 exporter = UnityEngine.Object.FindObjectsOfType<Exporter>()[0].transform.position;
+		// Thirty computers wait on the exporter's tile, as the fed conveyor would bring them
 		for (int i = 0; i < 30; i++)
 		{
 			ItemDB.instance.getNewItemInstance("Computer").transform.position = exporter;
