@@ -11,6 +11,7 @@ public class ExampleScenesTests
 	static string Run(string scene, params string[] commands)
 	{
 		Host.Reset();
+		Random.InitState(7);
 		ExampleScenes.Register();
 		StringWriter output = new StringWriter();
 		Host.Output = output;

@@ -4,24 +4,25 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base of the tests that play the Game scene behind the licence check: a fresh host, the
-/// player's scenes, output captured, saves under a temporary home folder.
+/// Base of the tests that play the player's scenes behind the licence check: a fresh host with
+/// the player's scenes, a seeded Random so the map repeats, output captured, saves under a
+/// temporary home folder.
 /// </summary>
-public abstract class GameTest : IDisposable
+public abstract class HostTest : IDisposable
 {
 	protected readonly StringWriter Output = new StringWriter();
-	readonly string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	protected readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 	readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
 
-	protected GameTest()
+	protected HostTest()
 	{
-		Directory.CreateDirectory(Path.Combine(home, "Documents"));
-		Environment.SetEnvironmentVariable("HOME", home);
+		// On Linux the documents folder is HOME/Documents when it exists
+		Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+		Environment.SetEnvironmentVariable("HOME", Home);
 		Host.Reset();
+		UnityEngine.Random.InitState(7);
 		Host.Output = Output;
 		Program.RegisterScenes();
-		Host.LoadScene("Game");
-		Run("frames 10");
 	}
 
 	public void Dispose()
@@ -29,7 +30,7 @@ public abstract class GameTest : IDisposable
 		Host.Reset();
 		Host.Output = Console.Out;
 		Environment.SetEnvironmentVariable("HOME", oldHome);
-		Directory.Delete(home, true);
+		Directory.Delete(Home, true);
 	}
 
 	protected static void Run(params string[] commands)
@@ -43,6 +44,16 @@ public abstract class GameTest : IDisposable
 	protected static string Label(string path)
 	{
 		return Host.Find(path).GetComponent<Text>().text;
+	}
+}
+
+/// <summary>Starts each test in the Game scene, loaded directly.</summary>
+public abstract class GameTest : HostTest
+{
+	protected GameTest()
+	{
+		Host.LoadScene("Game");
+		Run("frames 10");
 	}
 
 	protected static int Money

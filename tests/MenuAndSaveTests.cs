@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Jobs A1–A7 (start and menus) and B1–B7 (saves), typed into the real scenes.</summary>
-public class MenuAndSaveTests : IDisposable
+public class MenuAndSaveTests : HostTest
 {
 	const string Menu = "Canvas/MainMenu/";
 	const string Panel = Menu + "MainMenuPanel/";
@@ -15,49 +15,14 @@ public class MenuAndSaveTests : IDisposable
 	const string Record = Menu + "SaveFileRecords/Content/SaveFileRecord(Clone)";
 	const string Box = "Canvas/ConfirmationBox/";
 
-	readonly StringWriter output = new StringWriter();
-	readonly string home = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
-
-	public MenuAndSaveTests()
-	{
-		// On Linux the documents folder is HOME/Documents when it exists
-		Directory.CreateDirectory(Path.Combine(home, "Documents"));
-		Environment.SetEnvironmentVariable("HOME", home);
-		Host.Reset();
-		Host.Output = output;
-		Program.RegisterScenes();
-	}
-
-	public void Dispose()
-	{
-		Host.Reset();
-		Host.Output = Console.Out;
-		Environment.SetEnvironmentVariable("HOME", oldHome);
-		Directory.Delete(home, true);
-	}
-
 	string SaveFile(string name, string extension = ".fes")
 	{
-		return Path.Combine(home, "Documents", "My Games", "Factory Engineer", name + extension);
-	}
-
-	static void Run(params string[] commands)
-	{
-		foreach (string command in commands)
-		{
-			Host.Execute(command);
-		}
+		return Path.Combine(Home, "Documents", "My Games", "Factory Engineer", name + extension);
 	}
 
 	static bool Active(string path)
 	{
 		return Host.Find(path).activeInHierarchy;
-	}
-
-	static string Label(string path)
-	{
-		return Host.Find(path).GetComponent<Text>().text;
 	}
 
 	static string Scene
@@ -96,7 +61,7 @@ public class MenuAndSaveTests : IDisposable
 		Host.Run("MainMenu", new StringReader("show\n"));
 
 		Assert.True(Host.QuitRequested);
-		Assert.DoesNotContain("New Game", output.ToString());
+		Assert.DoesNotContain("New Game", Output.ToString());
 	}
 
 	[Fact]
@@ -109,7 +74,7 @@ public class MenuAndSaveTests : IDisposable
 		Assert.Equal("Game", Scene);
 		Run("frames 10", "show");
 
-		Assert.Contains("Canvas/HUD/txtResearchPoints: 0", output.ToString());
+		Assert.Contains("Canvas/HUD/txtResearchPoints: 0", Output.ToString());
 		Assert.Equal(new[] { 7 }, GameDataManager.instance.CurrentUnlockedBlocks);
 	}
 
@@ -120,7 +85,7 @@ public class MenuAndSaveTests : IDisposable
 		Run("press " + Panel + "NewGameButton", "press " + Menu + "NewGameModePanel/ResearchPlusButton", "frames 22", "show");
 
 		Assert.Equal("Game", Scene);
-		Assert.Contains("Canvas/HUD/txtResearchPoints: 50000", output.ToString());
+		Assert.Contains("Canvas/HUD/txtResearchPoints: 50000", Output.ToString());
 	}
 
 	[Fact]
@@ -256,7 +221,7 @@ public class MenuAndSaveTests : IDisposable
 	{
 		Game();
 		Run("press Canvas/ControlBar/MachineButton1", "press Canvas/ControlBar/SubButtonsPanel/MachinesPanel1/SmelterButton",
-			"mouse 0.5 15.5", "frames 2", "click", "mouse 5.5 15.5", "frames 2", "click", "click 1", "press WorldCanvas/UnlockButton6");
+			"mouse 0.5 15.5", "frames 2", "click", "mouse 0.5 20.5", "frames 2", "click", "click 1", "press WorldCanvas/UnlockButton6");
 		string[] placed = Placed();
 		Assert.Equal(2, placed.Length);
 		Run("key Escape");
