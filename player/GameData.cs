@@ -103,24 +103,6 @@ public static class GameData
 		"Save from the pause menu (Escape) by name; the game also saves itself every 10 minutes as Auto_Save_1 to 3.\n" +
 		"Load and delete saves here in the Load menu.";
 
-	public static GameObject ConveyorPrefab
-	{
-		get
-		{
-			BuildPrefabs();
-			return entities[EntityDB.ConveyorID];
-		}
-	}
-
-	public static Sprite Sprite(string name) => Kit.Sprite(name);
-
-	public static GameObject Entity(string id)
-	{
-		BuildPrefabs();
-		GameObject prefab;
-		return entities.TryGetValue(id, out prefab) ? prefab : null;
-	}
-
 	public static void BuildPrefabs()
 	{
 		if (cell != null)

@@ -547,7 +547,6 @@ public static class GameScene
 	static Button Btn(string name, Transform parent, string label, UnityAction onClick, float x, float y)
 	{
 		Button button = Kit.Button(name, parent, label, onClick);
-		button.gameObject.AddComponent<ButtonAudio>();
 		button.transform.localPosition = new Vector3(x, y, 0);
 		return button;
 	}

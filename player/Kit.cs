@@ -48,7 +48,7 @@ public static class Kit
 		return image;
 	}
 
-	/// <summary>A button with its Image and a child "Text" label.</summary>
+	/// <summary>A button with its Image, a child "Text" label and its click sound.</summary>
 	public static Button Button(string name, Transform parent, string label = "", UnityAction onClick = null)
 	{
 		Image image = Image(name, parent, Sprite("button"));
@@ -59,6 +59,7 @@ public static class Kit
 		{
 			button.onClick.AddListener(onClick);
 		}
+		button.gameObject.AddComponent<ButtonAudio>();
 		return button;
 	}
 

@@ -70,9 +70,9 @@ public static class MenuScene
 		m.imgScreenShot = Kit.Image("ScreenShot", sub);
 		m.txtSaveLoadMoney = Kit.Text("Money", sub);
 		m.txtSaveLoadResearch = Kit.Text("Research", sub);
-		m.txtSaveLoadButton = Btn("SaveLoadButton", sub, "Save", m.btnSaveLoadGame).GetComponentInChildren<Text>();
-		Btn("DeleteButton", sub, "Delete", m.btnDelete);
-		Btn("CloseButton", sub, "Close", m.btnCloseSaveLoadMenu);
+		m.txtSaveLoadButton = Kit.Button("SaveLoadButton", sub, "Save", m.btnSaveLoadGame).GetComponentInChildren<Text>();
+		Kit.Button("DeleteButton", sub, "Delete", m.btnDelete);
+		Kit.Button("CloseButton", sub, "Close", m.btnCloseSaveLoadMenu);
 
 		// Guide panel: title and text in a scrolled content
 		RectTransform guide = Kit.UI("QuickGuidePanel", root, 900, 700);
@@ -82,32 +82,32 @@ public static class MenuScene
 		m.ContentScrollRect = Kit.UI("Content", guideScroll, 860, 1800);
 		guideScroll.gameObject.AddComponent<ScrollRect>().content = m.ContentScrollRect;
 		m.txtTutorial = Kit.Text("Text", m.ContentScrollRect);
-		Btn("CloseButton", guide, "Close", m.btnCloseQuickGuidePanel);
+		Kit.Button("CloseButton", guide, "Close", m.btnCloseQuickGuidePanel);
 
 		RectTransform panel = Kit.UI("MainMenuPanel", root, 400, 500);
 		m.MainMenuPanel = panel.gameObject;
 		UnityAction replay = () => subAnimator.SetBool("Replay", true);
 		if (mainMenuSceneMode)
 		{
-			Btn("NewGameButton", panel, "New Game", m.btnNewGame);
-			Btn("LoadButton", panel, "Load Game", m.btnLoadMainMenuPressed).onClick.AddListener(replay);
-			Btn("GuideButton", panel, "Important Notes", m.btnQuickGuidePanelPress);
-			Btn("QuitButton", panel, "Quit", m.btnQuitGame);
+			Kit.Button("NewGameButton", panel, "New Game", m.btnNewGame);
+			Kit.Button("LoadButton", panel, "Load Game", m.btnLoadMainMenuPressed).onClick.AddListener(replay);
+			Kit.Button("GuideButton", panel, "Important Notes", m.btnQuickGuidePanelPress);
+			Kit.Button("QuitButton", panel, "Quit", m.btnQuitGame);
 
 			RectTransform mode = Kit.UI("NewGameModePanel", root, 400, 300);
 			m.NewGameModePanel = mode.gameObject;
-			Btn("NormalButton", mode, "Normal", m.btnNewGameNormal);
-			Btn("ResearchPlusButton", mode, "Research Plus (50000 RP)", m.btnNewGameResearchPlus);
-			Btn("BackButton", mode, "Back", m.btnBack);
+			Kit.Button("NormalButton", mode, "Normal", m.btnNewGameNormal);
+			Kit.Button("ResearchPlusButton", mode, "Research Plus (50000 RP)", m.btnNewGameResearchPlus);
+			Kit.Button("BackButton", mode, "Back", m.btnBack);
 			mode.gameObject.SetActive(false);
 		}
 		else
 		{
-			Btn("ResumeButton", panel, "Resume", m.btnMainResumePressed);
-			Btn("SaveButton", panel, "Save Game", m.btnSaveMainMenuPressed).onClick.AddListener(replay);
-			Btn("LoadButton", panel, "Load Game", m.btnLoadMainMenuPressed).onClick.AddListener(replay);
-			Btn("GuideButton", panel, "Quick Start Guide", m.btnQuickGuidePanelPress);
-			Btn("QuitToMainMenuButton", panel, "Quit to Main Menu", m.btnQuitToMainMenu);
+			Kit.Button("ResumeButton", panel, "Resume", m.btnMainResumePressed);
+			Kit.Button("SaveButton", panel, "Save Game", m.btnSaveMainMenuPressed).onClick.AddListener(replay);
+			Kit.Button("LoadButton", panel, "Load Game", m.btnLoadMainMenuPressed).onClick.AddListener(replay);
+			Kit.Button("GuideButton", panel, "Quick Start Guide", m.btnQuickGuidePanelPress);
+			Kit.Button("QuitToMainMenuButton", panel, "Quit to Main Menu", m.btnQuitToMainMenu);
 		}
 
 		RectTransform overlay = Kit.Image("LoadingOverlay", canvas, Kit.Sprite("overlay")).rectTransform;
@@ -126,8 +126,8 @@ public static class MenuScene
 		ConfirmationManager confirm = box.gameObject.AddComponent<ConfirmationManager>();
 		confirm.txtTitle = Kit.Text("Title", box);
 		confirm.txtMSG = Kit.Text("Message", box);
-		confirm.btnYES = Btn("YesButton", box, "YES", null);
-		confirm.btnNO = Btn("NoButton", box, "NO", confirm.btnNoPressed);
+		confirm.btnYES = Kit.Button("YesButton", box, "YES", null);
+		confirm.btnNO = Kit.Button("NoButton", box, "NO", confirm.btnNoPressed);
 		return confirm;
 	}
 
@@ -147,12 +147,5 @@ public static class MenuScene
 			Kit.Text("Text", recordPrefab);
 		}
 		return recordPrefab;
-	}
-
-	static Button Btn(string name, Transform parent, string label, UnityAction onClick)
-	{
-		Button button = Kit.Button(name, parent, label, onClick);
-		button.gameObject.AddComponent<ButtonAudio>();
-		return button;
 	}
 }

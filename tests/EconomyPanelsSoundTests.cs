@@ -17,12 +17,7 @@ public class EconomyPanelsSoundTests : GameTest
 	static void Research(params string[] ids)
 	{
 		GameDataManager.instance.ResearchPoints += 10000;
-		Run("press " + Bar + "TechTreeButton");
-		foreach (string id in ids)
-		{
-			Run("press Canvas/OverlayPanel/ScrollView/TechTree/Content/Research_" + id + "/btnResearch", "press Canvas/OverlayPanel/InfoAreaTech/btnResearch");
-		}
-		Run("press Canvas/OverlayPanel/InfoAreaTech/CloseButton");
+		Buy(ids);
 	}
 
 	// Presses a machine button, puts the preview at p turned R times, places it and drops the next preview
@@ -49,11 +44,6 @@ public class EconomyPanelsSoundTests : GameTest
 	static Sprite SpriteOf(string path)
 	{
 		return Host.Find(path).GetComponent<Image>().sprite;
-	}
-
-	static bool Active(string path)
-	{
-		return Host.Find(path).activeInHierarchy;
 	}
 
 	// "Loan: 125000 $\n3 years at 23%\nDaily: 158 $" → 125000, 158

@@ -45,6 +45,11 @@ public abstract class HostTest : IDisposable
 	{
 		return Host.Find(path).GetComponent<Text>().text;
 	}
+
+	protected static bool Active(string path)
+	{
+		return Host.Find(path).activeInHierarchy;
+	}
 }
 
 /// <summary>Starts each test in the Game scene, loaded directly.</summary>
@@ -59,5 +64,16 @@ public abstract class GameTest : HostTest
 	protected static int Money
 	{
 		get { return GameDataManager.instance.Money; }
+	}
+
+	// Buys the researches through the tech tree
+	protected static void Buy(params string[] ids)
+	{
+		Run("press Canvas/ControlBar/TechTreeButton");
+		foreach (string id in ids)
+		{
+			Run("press Canvas/OverlayPanel/ScrollView/TechTree/Content/Research_" + id + "/btnResearch", "press Canvas/OverlayPanel/InfoAreaTech/btnResearch");
+		}
+		Run("press Canvas/OverlayPanel/InfoAreaTech/CloseButton");
 	}
 }

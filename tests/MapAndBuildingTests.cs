@@ -55,11 +55,6 @@ public class MapAndBuildingTests : GameTest
 		return GameDataManager.instance.StoredEntities.Find(r => r.ItemID == id).Quantity;
 	}
 
-	static bool Active(string path)
-	{
-		return Host.Find(path).activeInHierarchy;
-	}
-
 	[Fact]
 	public void C1_MapHasTwelveSeededBlocksWithWallsFloorsAndBlock7Unlocked()
 	{

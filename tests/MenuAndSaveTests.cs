@@ -20,11 +20,6 @@ public class MenuAndSaveTests : HostTest
 		return Path.Combine(Home, "Documents", "My Games", "Factory Engineer", name + extension);
 	}
 
-	static bool Active(string path)
-	{
-		return Host.Find(path).activeInHierarchy;
-	}
-
 	static string Scene
 	{
 		get { return SceneManager.GetActiveScene().name; }

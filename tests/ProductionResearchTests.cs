@@ -75,25 +75,10 @@ public class ProductionResearchTests : GameTest
 		return UnityEngine.Object.FindObjectsOfType<ItemData>();
 	}
 
-	static void Buy(params string[] ids)
-	{
-		Run("press " + Bar + "TechTreeButton");
-		foreach (string id in ids)
-		{
-			Run("press " + Tree + id + "/btnResearch", "press " + TechInfo + "btnResearch");
-		}
-		Run("press " + TechInfo + "CloseButton");
-	}
-
 	static int Points
 	{
 		get { return GameDataManager.instance.ResearchPoints; }
 		set { GameDataManager.instance.ResearchPoints = value; }
-	}
-
-	static bool Active(string path)
-	{
-		return Host.Find(path).activeInHierarchy;
 	}
 
 	static bool Interactable(string path)

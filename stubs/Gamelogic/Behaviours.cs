@@ -105,14 +105,7 @@ namespace Gamelogic.Grids
 
 	public class FlatHexTileGridBuilder : TileGridBuilder<FlatHexPoint>
 	{
-		public enum Shape { Rectangle, Hexagon }
-		public Shape shape = Shape.Hexagon;
-		public Shape GridShape { get { return shape; } }
-
-		protected override IGrid<TileCell, FlatHexPoint> MakeGrid()
-		{
-			return shape == Shape.Hexagon ? FlatHexGrid<TileCell>.Hexagon(Size) : FlatHexGrid<TileCell>.FatRectangle(Dimensions.X, Dimensions.Y);
-		}
+		protected override IGrid<TileCell, FlatHexPoint> MakeGrid() { return FlatHexGrid<TileCell>.Hexagon(Size); }
 
 		protected override Map<FlatHexPoint> MakeMap(Vector2 cell) { return new FlatHexMap(cell); }
 	}

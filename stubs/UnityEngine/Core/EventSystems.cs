@@ -25,8 +25,6 @@ namespace UnityEngine.EventSystems
 		/// <summary>Set by the host: the pointer is on a UI element (press/enter commands).</summary>
 		internal static bool HostPointerOverUI;
 
-		GameObject selected;
-
 		/// <summary>The first enabled EventSystem of the scene.</summary>
 		public static EventSystem current
 		{
@@ -40,9 +38,9 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public GameObject currentSelectedGameObject { get { return selected; } }
+		public GameObject currentSelectedGameObject { get; private set; }
 
-		public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }
+		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
 		public bool IsPointerOverGameObject() { return HostPointerOverUI; }
 	}

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal bool active = true;
 		internal bool isPrefabRoot;
 		Transform trans;
-		int layerIndex;
 
 		public GameObject(string name) : this(name, new Type[0]) { }
 
@@ -35,11 +34,7 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 
-		public int layer
-		{
-			get { return layerIndex; }
-			set { layerIndex = value; }
-		}
+		public int layer { get; set; }
 
 		public bool activeSelf { get { return active; } }
 

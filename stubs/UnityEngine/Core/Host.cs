@@ -60,29 +60,26 @@ namespace UnityEngine
 			return go;
 		}
 
+		static bool Known(string name)
+		{
+			if (name != null && scenes.ContainsKey(name)) return true;
+			Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+			return false;
+		}
+
 		internal static void RequestScene(string name)
 		{
-			if (name == null || !scenes.ContainsKey(name))
-			{
-				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-				return;
-			}
-			requestedScene = name;
+			if (Known(name)) requestedScene = name;
 		}
 
 		public static void LoadScene(string name)
 		{
-			Action build;
-			if (name == null || !scenes.TryGetValue(name, out build))
-			{
-				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-				return;
-			}
+			if (!Known(name)) return;
 			activeScene = name;
 			requestedScene = null;
 			hovered = pressedOn = pointerUI = null;
 			EventSystem.HostPointerOverUI = false;
-			Engine.LoadScene(build);
+			Engine.LoadScene(scenes[name]);
 		}
 
 		/// <summary>One frame of 1/60 s; a scene asked for during it is loaded at its end.</summary>
@@ -142,9 +139,8 @@ namespace UnityEngine
 			path = path.Trim('/');
 			int slash = path.IndexOf('/');
 			string first = slash < 0 ? path : path.Substring(0, slash);
-			int n = 1, open = first.LastIndexOf('[');
-			bool indexed = open > 0 && first.EndsWith("]") && int.TryParse(first.Substring(open + 1, first.Length - open - 2), out n);
-			if (indexed) first = first.Substring(0, open);
+			int n;
+			bool indexed = Indexed(ref first, out n);
 			foreach (GameObject root in Engine.SceneRoots())
 			{
 				if (root.name != first || indexed && (!root.activeInHierarchy || --n > 0)) continue;
@@ -159,11 +155,20 @@ namespace UnityEngine
 			return null;
 		}
 
-		static Transform Child(Transform t, string name)
+		/// <summary>Splits "name[n]" into name and n.</summary>
+		static bool Indexed(ref string name, out int n)
 		{
-			int n = 1, open = name.LastIndexOf('[');
+			n = 1;
+			int open = name.LastIndexOf('[');
 			bool indexed = open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n);
 			if (indexed) name = name.Substring(0, open);
+			return indexed;
+		}
+
+		static Transform Child(Transform t, string name)
+		{
+			int n;
+			bool indexed = Indexed(ref name, out n);
 			Transform inactive = null;
 			foreach (Transform c in t.children)
 			{
@@ -289,7 +294,6 @@ namespace UnityEngine
 			}
 			int hold = args.Length > 1 ? int.Parse(args[1], CultureInfo.InvariantCulture) : 1;
 			Input.keys.Add(key);
-			Input.keysDown.Add(key);
 			Frames(Math.Max(1, hold));
 			Input.keys.Remove(key);
 			Input.keysUp.Add(key);

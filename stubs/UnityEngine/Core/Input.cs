@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		internal static Vector3 mouse = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 		internal static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
-		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
 		internal static float scroll;
 
 		internal static void Reset()
@@ -24,7 +24,6 @@ namespace UnityEngine
 		{
 			Array.Clear(buttonsDown, 0, 3);
 			Array.Clear(buttonsUp, 0, 3);
-			keysDown.Clear();
 			keysUp.Clear();
 			scroll = 0f;
 		}
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && buttonsUp[button]; }
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
 		public static float GetAxis(string axisName)

@@ -121,26 +121,24 @@ namespace UnityEngine
 
 	public struct Rect : IEquatable<Rect>
 	{
-		float xMinV, yMinV, widthV, heightV;
-
-		public Rect(float x, float y, float width, float height) { xMinV = x; yMinV = y; widthV = width; heightV = height; }
-		public float x { get { return xMinV; } set { xMinV = value; } }
-		public float y { get { return yMinV; } set { yMinV = value; } }
-		public float width { get { return widthV; } set { widthV = value; } }
-		public float height { get { return heightV; } set { heightV = value; } }
-		public Vector2 center { get { return new Vector2(xMinV + widthV / 2f, yMinV + heightV / 2f); } }
-		public float xMin { get { return Math.Min(xMinV, xMinV + widthV); } }
-		public float yMin { get { return Math.Min(yMinV, yMinV + heightV); } }
-		public float xMax { get { return Math.Max(xMinV, xMinV + widthV); } }
-		public float yMax { get { return Math.Max(yMinV, yMinV + heightV); } }
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public float x { get; set; }
+		public float y { get; set; }
+		public float width { get; set; }
+		public float height { get; set; }
+		public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
+		public float xMin { get { return Math.Min(x, x + width); } }
+		public float yMin { get { return Math.Min(y, y + height); } }
+		public float xMax { get { return Math.Max(x, x + width); } }
+		public float yMax { get { return Math.Max(y, y + height); } }
 
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
 		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
-		public bool Equals(Rect o) { return xMinV.Equals(o.xMinV) && yMinV.Equals(o.yMinV) && widthV.Equals(o.widthV) && heightV.Equals(o.heightV); }
+		public bool Equals(Rect o) { return x.Equals(o.x) && y.Equals(o.y) && width.Equals(o.width) && height.Equals(o.height); }
 		public override bool Equals(object o) { return o is Rect r && Equals(r); }
-		public override int GetHashCode() { return xMinV.GetHashCode() ^ (widthV.GetHashCode() << 2) ^ (yMinV.GetHashCode() >> 2) ^ (heightV.GetHashCode() >> 1); }
+		public override int GetHashCode() { return x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1); }
 		public override string ToString() { return "(x:" + Vector3.F(x) + ", y:" + Vector3.F(y) + ", width:" + Vector3.F(width) + ", height:" + Vector3.F(height) + ")"; }
 	}
 

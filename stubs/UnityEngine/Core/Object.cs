@@ -9,13 +9,8 @@ namespace UnityEngine
 		static int nextId;
 		internal int id = ++nextId;
 		internal bool destroyed;
-		string objectName = "";
 
-		public virtual string name
-		{
-			get { return objectName; }
-			set { objectName = value; }
-		}
+		public virtual string name { get; set; } = "";
 
 		internal Object CopyAsset()
 		{

@@ -55,12 +55,12 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = -5;
 
-		internal static int colliderCount;
 		static readonly List<Collider> all = new List<Collider>();
 
-		internal static void Reset() { all.Clear(); colliderCount = 0; }
-		internal static void Register(Collider c) { all.Add(c); colliderCount++; }
-		internal static void Unregister(Collider c) { if (all.Remove(c)) colliderCount--; }
+		internal static int colliderCount { get { return all.Count; } }
+		internal static void Reset() { all.Clear(); }
+		internal static void Register(Collider c) { all.Add(c); }
+		internal static void Unregister(Collider c) { all.Remove(c); }
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{

@@ -83,23 +83,22 @@ namespace UnityEngine
 		const float CellSize = 2f;
 		const int MaxCells = 64;
 
-		internal static int colliderCount;
 		static readonly Dictionary<long, List<Collider2D>> cells = new Dictionary<long, List<Collider2D>>();
 		static readonly List<Collider2D> bigOnes = new List<Collider2D>();
 		static readonly List<Collider2D> dirtyList = new List<Collider2D>();
 		static readonly List<Collider2D> all = new List<Collider2D>();
 		static int stamp;
 
+		internal static int colliderCount { get { return all.Count; } }
+
 		internal static void Reset()
 		{
 			cells.Clear(); bigOnes.Clear(); dirtyList.Clear(); all.Clear();
-			colliderCount = 0;
 		}
 
 		internal static void Register(Collider2D c)
 		{
 			c.registered = true;
-			colliderCount++;
 			all.Add(c);
 			MarkDirty(c);
 		}
@@ -108,7 +107,6 @@ namespace UnityEngine
 		{
 			if (!c.registered) return;
 			c.registered = false;
-			colliderCount--;
 			Remove(c);
 			all.RemoveAt(all.FindIndex(x => ReferenceEquals(x, c)));
 		}

@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		internal void Changed()
 		{
-			if (Physics2D.colliderCount > 0 || Physics.colliderCount > 0) MarkColliders(this);
+			if (Physics2D.colliderCount > 0) MarkColliders(this);
 		}
 
 		static void MarkColliders(Transform t)

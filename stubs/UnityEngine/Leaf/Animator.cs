@@ -52,25 +52,17 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		int m_Hash;
-		float m_NormalizedTime;
 
 		internal AnimatorStateInfo(int hash, float normalizedTime)
 		{
-			m_Hash = hash;
-			m_NormalizedTime = normalizedTime;
+			shortNameHash = hash;
+			this.normalizedTime = normalizedTime;
 		}
 
-		public int shortNameHash
-		{
-			get { return m_Hash; }
-		}
+		public int shortNameHash { get; }
 
 		/// <summary>Time in the state in lengths of it: the whole part counts the times it has run through.</summary>
-		public float normalizedTime
-		{
-			get { return m_NormalizedTime; }
-		}
+		public float normalizedTime { get; }
 	}
 
 	public abstract class StateMachineBehaviour : Object

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public class Texture2D : Object
 	{
-		int m_Width;
-		int m_Height;
 		Color[] m_Pixels;
 
 		public Texture2D(int width, int height)
@@ -12,31 +10,25 @@ namespace UnityEngine
 			Resize(width, height);
 		}
 
-		public int width
-		{
-			get { return m_Width; }
-		}
+		public int width { get; private set; }
 
-		public int height
-		{
-			get { return m_Height; }
-		}
+		public int height { get; private set; }
 
 		void Resize(int width, int height)
 		{
-			m_Width = width;
-			m_Height = height;
+			this.width = width;
+			this.height = height;
 			m_Pixels = new Color[width * height];
 		}
 
 		// Coordinates outside the texture wrap around (Unity's default wrap mode, Repeat).
 		int Index(int x, int y)
 		{
-			x %= m_Width;
-			y %= m_Height;
-			if (x < 0) x += m_Width;
-			if (y < 0) y += m_Height;
-			return y * m_Width + x;
+			x %= width;
+			y %= height;
+			if (x < 0) x += width;
+			if (y < 0) y += height;
+			return y * width + x;
 		}
 
 		public Color GetPixel(int x, int y)
@@ -71,23 +63,19 @@ namespace UnityEngine
 	{
 		Rect m_Rect;
 		Vector2 m_Pivot;
-		float m_PixelsPerUnit;
 
 		Sprite()
 		{
 		}
 
-		public float pixelsPerUnit
-		{
-			get { return m_PixelsPerUnit; }
-		}
+		public float pixelsPerUnit { get; private set; }
 
 		/// <summary>Extent in world units around the pivot: the rect's size over pixelsPerUnit.</summary>
 		public Bounds bounds
 		{
 			get
 			{
-				Vector3 size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
+				Vector3 size = new Vector3(m_Rect.width / pixelsPerUnit, m_Rect.height / pixelsPerUnit, 0f);
 				return new Bounds(new Vector3((0.5f - m_Pivot.x) * size.x, (0.5f - m_Pivot.y) * size.y, 0f), size);
 			}
 		}
@@ -99,7 +87,7 @@ namespace UnityEngine
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			return new Sprite { m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
+			return new Sprite { m_Rect = rect, m_Pivot = pivot, pixelsPerUnit = pixelsPerUnit };
 		}
 	}
 
@@ -109,16 +97,12 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		readonly string m_Text;
 
 		public TextAsset(string text)
 		{
-			m_Text = text ?? "";
+			this.text = text ?? "";
 		}
 
-		public string text
-		{
-			get { return m_Text; }
-		}
+		public string text { get; }
 	}
 }

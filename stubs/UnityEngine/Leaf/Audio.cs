@@ -3,33 +3,24 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		float m_Length;
 
 		AudioClip()
 		{
 		}
 
-		public float length
-		{
-			get { return m_Length; }
-		}
+		public float length { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+			return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
 		}
 	}
 
 	public class AudioSource : Behaviour
 	{
-		AudioClip m_Clip;
 		float m_EndTime;
 
-		public AudioClip clip
-		{
-			get { return m_Clip; }
-			set { m_Clip = value; }
-		}
+		public AudioClip clip { get; set; }
 
 		/// <summary>True from Play (or PlayDelayed, delay included) until the clip's length has passed.</summary>
 		public bool isPlaying
@@ -44,7 +35,7 @@ namespace UnityEngine
 
 		public void PlayDelayed(float delay)
 		{
-			m_EndTime = m_Clip != null ? Time.unscaledTime + Mathf.Max(0f, delay) + m_Clip.length : 0f;
+			m_EndTime = clip != null ? Time.unscaledTime + Mathf.Max(0f, delay) + clip.length : 0f;
 		}
 
 		public void Stop()
@@ -54,18 +45,12 @@ namespace UnityEngine
 
 		internal override string HostDescribe()
 		{
-			return "AudioSource clip=" + (m_Clip != null ? m_Clip.name : "none") + " playing=" + isPlaying + " enabled=" + enabled;
+			return "AudioSource clip=" + (clip != null ? clip.name : "none") + " playing=" + isPlaying + " enabled=" + enabled;
 		}
 	}
 
 	public class AudioListener : Behaviour
 	{
-		static float s_Volume = 1f;
-
-		public static float volume
-		{
-			get { return s_Volume; }
-			set { s_Volume = value; }
-		}
+		public static float volume { get; set; } = 1f;
 	}
 }

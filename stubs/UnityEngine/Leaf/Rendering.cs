@@ -3,42 +3,20 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		bool m_Enabled = true;
-		int m_SortingOrder;
+		public bool enabled { get; set; } = true;
 
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
-		}
-
-		public int sortingOrder
-		{
-			get { return m_SortingOrder; }
-			set { m_SortingOrder = value; }
-		}
+		public int sortingOrder { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
-		Sprite m_Sprite;
-		Color m_Color = Color.white;
+		public Sprite sprite { get; set; }
 
-		public Sprite sprite
-		{
-			get { return m_Sprite; }
-			set { m_Sprite = value; }
-		}
-
-		public Color color
-		{
-			get { return m_Color; }
-			set { m_Color = value; }
-		}
+		public Color color { get; set; } = Color.white;
 
 		internal override string HostDescribe()
 		{
-			return "SpriteRenderer sprite=" + (m_Sprite != null ? m_Sprite.name : "none") + " color=" + m_Color + " enabled=" + enabled + " order=" + sortingOrder;
+			return "SpriteRenderer sprite=" + (sprite != null ? sprite.name : "none") + " color=" + color + " enabled=" + enabled + " order=" + sortingOrder;
 		}
 	}
 

@@ -5,13 +5,7 @@ namespace UnityEngine.UI
 {
 	public abstract class Graphic : MonoBehaviour
 	{
-		Color m_Color = Color.white;
-
-		public virtual Color color
-		{
-			get { return m_Color; }
-			set { m_Color = value; }
-		}
+		public virtual Color color { get; set; } = Color.white;
 
 		public RectTransform rectTransform
 		{
@@ -42,53 +36,30 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		Sprite m_Sprite;
-
-		public Sprite sprite
-		{
-			get { return m_Sprite; }
-			set { m_Sprite = value; }
-		}
+		public Sprite sprite { get; set; }
 
 		internal override string HostDescribe()
 		{
-			return "Image sprite=" + (m_Sprite != null ? m_Sprite.name : "none") + " color=" + color + " enabled=" + enabled;
+			return "Image sprite=" + (sprite != null ? sprite.name : "none") + " color=" + color + " enabled=" + enabled;
 		}
 	}
 
 	public class Selectable : MonoBehaviour
 	{
-		bool m_Interactable = true;
-		Graphic m_TargetGraphic;
+		public bool interactable { get; set; } = true;
 
-		public bool interactable
-		{
-			get { return m_Interactable; }
-			set { m_Interactable = value; }
-		}
-
-		public Graphic targetGraphic
-		{
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
+		public Graphic targetGraphic { get; set; }
 
 		public Image image
 		{
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
+			get { return targetGraphic as Image; }
+			set { targetGraphic = value; }
 		}
 	}
 
 	public class Button : Selectable
 	{
-		UnityEvent m_OnClick = new UnityEvent();
-
-		public UnityEvent onClick
-		{
-			get { return m_OnClick; }
-			set { m_OnClick = value; }
-		}
+		public UnityEvent onClick { get; set; } = new UnityEvent();
 
 		internal override string HostDescribe()
 		{
@@ -119,30 +90,13 @@ namespace UnityEngine.UI
 
 	public class GridLayoutGroup : MonoBehaviour
 	{
-		Vector2 m_CellSize = new Vector2(100, 100);
-		Vector2 m_Spacing = Vector2.zero;
+		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
 
-		public Vector2 cellSize
-		{
-			get { return m_CellSize; }
-			set { m_CellSize = value; }
-		}
-
-		public Vector2 spacing
-		{
-			get { return m_Spacing; }
-			set { m_Spacing = value; }
-		}
+		public Vector2 spacing { get; set; } = Vector2.zero;
 	}
 
 	public class ScrollRect : MonoBehaviour
 	{
-		RectTransform m_Content;
-
-		public RectTransform content
-		{
-			get { return m_Content; }
-			set { m_Content = value; }
-		}
+		public RectTransform content { get; set; }
 	}
 }
