@@ -532,6 +532,7 @@ public static class GameScene
 			Image slot = Kit.Image("ImgIng" + i, ingredients);
 			slot.transform.localPosition = new Vector3(-100, 30 - 25 * i, 0);
 			Txt("Text", slot.transform, 100, 0);
+			slot.gameObject.SetActive(false);
 		}
 		Kit.Image("imgLocked", itemUIPrefab, Kit.Sprite("lock")).gameObject.SetActive(false);
 		return itemUIPrefab;

@@ -124,6 +124,7 @@ public class GUIManager2d : MonoBehaviour {
                     GridPointData gd = c.GetComponent<GridPointData>();
                     gd.IsWall = false;
                     gd.IsOwnedByPlayer = true;
+                    gd.IsLocked = false;
                     selectedCells.Clear();
                     guiState = GUIState.None;
                 }
@@ -396,14 +397,11 @@ public class GUIManager2d : MonoBehaviour {
 
     public bool EntityBuildingMode = false;
     /// <summary>
-    /// Opening layout mode removes the held object and hides the machinery panel. The state stays
-    /// None until a layout size is chosen.
+    /// Opening layout mode drops the held object, ends build mode and hides the machinery panel.
+    /// The state stays None until a layout size is chosen.
     /// </summary>
     public void ToogleLayoutPanel() {
-        if (currentBuilding != null) {
-            Destroy(currentBuilding);
-            currentBuilding = null;
-        }
+        CancelCurrentBuilding();
 
         guiState = GUIState.None;
         MachineryPanel.SetActive(false);

@@ -275,14 +275,14 @@ public class GameDataManager : MonoBehaviour
 
 	public void UpdateResearchPointUsingItem(string itemID)
 	{
-		// The item pays its current value before that value drops by its decay rate, so the first
-		// use yields the full base value.
-		int value = ItemResearchPoint[itemID];
+		// The item pays its current value, raised to its minimum research value as the game shows
+		// it, before that value drops by its decay rate. The first use yields the full base value,
+		// and no use pays less than the minimum.
+		int value = ItemDB.instance.getItemByID(itemID).CalculateResearchValue();
 		ResearchPoints += value;
 		ItemResearchPoint[itemID] -= ItemDB.instance.getItemByID(itemID).ResearchDecayRate;
 
-		// Checks the value read before the decay. Once an item already sits at 1 or below, it is
-		// reset to 1, so each use still pays at least that much.
+		// Checks the value read before the decay: a value of 1 or below is reset to 1.
 		if (value <= 1)
 		{
 			ItemResearchPoint[itemID] = 1;

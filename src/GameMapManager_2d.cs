@@ -172,7 +172,7 @@ public class GameMapManager_2d : MonoBehaviour {
 				grid [_point] = _cell;
 
 				Yrows.Insert (y, _cell.GetComponent<GridPointData> ());
-				// Every tile starts locked. Only UnlockBlock clears this flag.
+				// Every tile starts locked. UnlockBlock and a land purchase clear this flag.
 				_cell.GetComponent<GridPointData> ().IsLocked = true;
 				
 			

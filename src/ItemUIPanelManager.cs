@@ -325,9 +325,9 @@ public class ItemUIPanelManager : MonoBehaviour {
 		// slots keep their prefab state.
 		for (int i = 0; i < item.Ingredients.Count; i++) {
 			var img = TransformItemUI.transform.FindChild ("IngredientsPanel/ImgIng" + i.ToString ()).GetComponent<Image> ();
+			img.gameObject.SetActive (true);
 			img.sprite = ItemDB.instance.getSpriteOfItem (item.Ingredients [i].ItemID);
 			img.GetComponentInChildren<Text> ().text = item.Ingredients[i].Quantity.ToString() + " x " + ItemDB.instance.getItemByID (item.Ingredients [i].ItemID).Name;
-			img.gameObject.SetActive (true);
 		}
 
 		return TransformItemUI;

@@ -130,8 +130,8 @@ public class MainMenuManager : MonoBehaviour {
 	public void btnSaveLoadGame()
 	{
 		if (isSaveMenu) {
-			// An empty name, or any name containing "AutoSave", is ignored without feedback.
-			if(inputSaveFileName.text == string.Empty || inputSaveFileName.text.Contains("AutoSave"))
+			// An empty name, or any name containing "Auto_Save", is ignored without feedback.
+			if(inputSaveFileName.text == string.Empty || inputSaveFileName.text.Contains("Auto_Save"))
 			{
 				return;
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Gamelogic.Grids;
 using UnityEngine;
@@ -118,6 +119,7 @@ public class MapAndBuildingTests : GameTest
 		Run(At(55, 60), "click");
 		Assert.Equal(50000 - 4 * 2 * 160, Money);
 		Assert.True(Tile(53, 59).IsOwnedByPlayer && Tile(56, 60).IsOwnedByPlayer);
+		Assert.False(Tile(53, 59).IsLocked || Tile(56, 60).IsLocked);
 		Assert.False(Tile(57, 60).IsOwnedByPlayer);
 		Assert.False(Tile(55, 61).IsWall);
 		Assert.True(Tile(55, 59).IsWall);
@@ -129,6 +131,20 @@ public class MapAndBuildingTests : GameTest
 		Assert.Equal(50000 - 4 * 2 * 160, Money);
 		Run("press " + Bar + "MachineButton1", At(55, 65), "key Space");
 		Assert.Equal(EntityDB.ConveyorID, Preview.ID);
+
+		// A smelter goes on the bought floor (x 54..55, y 60) and the old wall row above it
+		Run("press " + Panel1 + "SmelterButton", At(54, 60), "frames 1", "click", "click 1");
+		Assert.Equal(50000 - 4 * 2 * 160 - 500, Money);
+		Assert.True(Tile(54, 60).IsOccupied && Tile(55, 61).IsOccupied);
+
+		// A save and a load keep the bought tiles owned and unlocked
+		SaveManager.instance.Save("Bought");
+		Run("frames 2");
+		SaveManager.instance.Load(Path.Combine(Home, "Documents", "My Games", "Factory Engineer", "Bought.fes"), 0);
+		Run("frames 30");
+		Assert.True(Tile(53, 59).IsOwnedByPlayer && Tile(56, 60).IsOwnedByPlayer);
+		Assert.False(Tile(53, 59).IsLocked || Tile(56, 60).IsLocked);
+		Assert.True(Tile(54, 60).IsOccupied);
 	}
 
 	[Fact]
@@ -314,11 +330,14 @@ public class MapAndBuildingTests : GameTest
 	[Fact]
 	public void D3_ClickSelectsAnEntityAndGroundClickClosesThePanel()
 	{
-		Run("press " + Bar + "MachineButton1", "press " + Panel1 + "SmelterButton", At(55, 70), "frames 1", "click", "click 1");
-		Run(At(58, 70), "key Space", "click", "click 1");
+		// Opening and closing the layout panel drops the held smelter and ends build mode
+		Run("press " + Bar + "MachineButton1", At(58, 70), "key Space", "click", "click 1");
+		Run("press " + Panel1 + "SmelterButton", At(55, 70), "frames 1", "click", "press " + Bar + "LayoutButton", "press " + Bar + "LayoutButton");
+		Assert.Null(Preview);
 		Placeable smelter = Placed<Placeable>(EntityDB.SmelterID), conveyor = Placed<Placeable>(EntityDB.ConveyorID);
 
 		Run(At(55, 70), "click");
+		Assert.Null(Preview);
 		Assert.True(Active(Entity));
 		Assert.Equal("Smelter", Label(Entity + "txtName"));
 		Assert.Equal("2$", Label(Entity + "txtProcessCost"));
@@ -334,6 +353,8 @@ public class MapAndBuildingTests : GameTest
 		Run(At(55, 75), "click");
 		Assert.False(Active(Entity));
 		Assert.Equal(Color.white, Tint(conveyor));
+		Assert.Equal(50000 - 500 - 10, Money);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Placeable>().Length);
 	}
 
 	[Fact]

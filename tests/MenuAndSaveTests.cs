@@ -148,8 +148,9 @@ public class MenuAndSaveTests : HostTest
 		Game();
 		Run("key Escape");
 		Save("");
-		Save("MyAutoSave");
-		Assert.False(File.Exists(SaveFile("MyAutoSave")));
+		// Autosave names are kept for the autosaves
+		Save("Auto_Save_1");
+		Assert.False(File.Exists(SaveFile("Auto_Save_1")));
 
 		Save("First");
 		Assert.True(File.Exists(SaveFile("First")));

@@ -164,6 +164,10 @@ public class ProductionResearchTests : GameTest
 		Assert.False(Active(Item + "[1]/Button"));
 		Assert.Equal("1 x Glass", Label(Item + "[18]/IngredientsPanel/ImgIng0/Text"));
 		Assert.Equal("4 x Wood Sheet", Label(Item + "[17]/IngredientsPanel/ImgIng0/Text"));
+		// Only filled slots show: none for a raw item, one for the chair
+		Assert.False(Active(Item + "[1]/IngredientsPanel/ImgIng0"));
+		Assert.True(Active(Item + "[17]/IngredientsPanel/ImgIng0"));
+		Assert.False(Active(Item + "[17]/IngredientsPanel/ImgIng1"));
 
 		// The first item fills the info area; raw items show their import cost
 		Assert.Equal("Iron Ore", Label(ItemInfo + "txtInfoItemName"));
@@ -284,26 +288,20 @@ public class ProductionResearchTests : GameTest
 	[Fact]
 	public void ResearchValueDecaysPerUseAndReadsAtLeastItsMinimum()
 	{
-		GameDataManager data = GameDataManager.instance;
+		// With no panel open each use pays 4 less, down to the minimum 4 + 20 / 4 = 9
 		ItemData ore = ItemDB.instance.getItemByID(ItemDB.IronOreID);
-		for (int i = 0; i < 3; i++)
+		int[] paid = new int[6];
+		for (int i = 0; i < paid.Length; i++)
 		{
-			data.UpdateResearchPointUsingItem(ore.ID);
+			int before = Points;
+			GameDataManager.instance.UpdateResearchPointUsingItem(ore.ID);
+			paid[i] = Points - before;
 		}
-		Assert.Equal(20 + 16 + 12, Points);
-		Assert.Equal(8, data.ItemResearchPoint[ore.ID]);
+		Assert.Equal(new[] { 20, 16, 12, 9, 9, 9 }, paid);
 
-		// 4 + 20 / 4 = 9: shown values never go below it, and the next use pays it
+		// The item database shows the value the next use pays
 		Run("press " + Bar + "ItemDBButton");
 		Assert.Equal("Research Value: 9", Label(ItemInfo + "txtInfoResearchValue"));
-		data.UpdateResearchPointUsingItem(ore.ID);
-		Assert.Equal(57, Points);
-
-		// Unread, it keeps falling by 4 and is held at 1 once a use pays 1 or less
-		data.UpdateResearchPointUsingItem(ore.ID);
-		data.UpdateResearchPointUsingItem(ore.ID);
-		Assert.Equal(57 + 5 + 1, Points);
-		Assert.Equal(1, data.ItemResearchPoint[ore.ID]);
 	}
 
 	[Fact]
