@@ -278,9 +278,10 @@ public class GameDataManager : MonoBehaviour
 		// The item pays its current value, raised to its minimum research value as the game shows
 		// it, before that value drops by its decay rate. The first use yields the full base value,
 		// and no use pays less than the minimum.
-		int value = ItemDB.instance.getItemByID(itemID).CalculateResearchValue();
+		ItemData item = ItemDB.instance.getItemByID(itemID);
+		int value = item.CalculateResearchValue();
 		ResearchPoints += value;
-		ItemResearchPoint[itemID] -= ItemDB.instance.getItemByID(itemID).ResearchDecayRate;
+		ItemResearchPoint[itemID] -= item.ResearchDecayRate;
 
 		// Checks the value read before the decay: a value of 1 or below is reset to 1.
 		if (value <= 1)

@@ -33,6 +33,11 @@ public abstract class HostTest : IDisposable
 		Directory.Delete(Home, true);
 	}
 
+	protected string SaveFile(string name, string extension = ".fes")
+	{
+		return Path.Combine(Home, "Documents", "My Games", "Factory Engineer", name + extension);
+	}
+
 	protected static void Run(params string[] commands)
 	{
 		foreach (string command in commands)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Gamelogic.Grids;
 using UnityEngine;
@@ -140,7 +139,7 @@ public class MapAndBuildingTests : GameTest
 		// A save and a load keep the bought tiles owned and unlocked
 		SaveManager.instance.Save("Bought");
 		Run("frames 2");
-		SaveManager.instance.Load(Path.Combine(Home, "Documents", "My Games", "Factory Engineer", "Bought.fes"), 0);
+		SaveManager.instance.Load(SaveFile("Bought"), 0);
 		Run("frames 30");
 		Assert.True(Tile(53, 59).IsOwnedByPlayer && Tile(56, 60).IsOwnedByPlayer);
 		Assert.False(Tile(53, 59).IsLocked || Tile(56, 60).IsLocked);

@@ -15,11 +15,6 @@ public class MenuAndSaveTests : HostTest
 	const string Record = Menu + "SaveFileRecords/Content/SaveFileRecord(Clone)";
 	const string Box = "Canvas/ConfirmationBox/";
 
-	string SaveFile(string name, string extension = ".fes")
-	{
-		return Path.Combine(Home, "Documents", "My Games", "Factory Engineer", name + extension);
-	}
-
 	static string Scene
 	{
 		get { return SceneManager.GetActiveScene().name; }
