@@ -197,7 +197,7 @@ public static class ExampleScenes
 		Obj("EntityDB").AddComponent<EntityDB>().AllEntities = new List<Placeable>();
 		Obj("ItemDB").AddComponent<ItemDB>().AllItems = new List<ItemData>();
 		List<ResearchData> researches = new List<ResearchData>();
-		foreach (string id in new[] { "AreaOptimization1", "AreaOptimization2", "AreaOptimization3", "AdvancedStacking1", "AdvancedStacking2" })
+		foreach (string id in new[] { "AreaOptimization1", "AreaOptimization2", "AreaOptimization3", "AdvancedStacking1", "AdvancedStacking2", "AdvancedStacking3" })
 			researches.Add(new ResearchData { ID = id });
 		Obj("ResearchDB").AddComponent<ResearchDB>().AllResearches = researches;
 		GameObject audio = Obj("UIAudioManager");

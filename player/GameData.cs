@@ -85,7 +85,8 @@ public static class GameData
 		new[] { "AreaOptimization2", "Area Optimization II", "4000", "AreaOptimization1", "Global inventory: 8 slots." },
 		new[] { "AreaOptimization3", "Area Optimization III", "8000", "AreaOptimization2", "Global inventory: 16 slots." },
 		new[] { "AdvancedStacking1", "Advanced Stacking", "2500", "GlobalInventory", "Global inventory slots hold 200." },
-		new[] { "AdvancedStacking2", "Advanced Stacking II", "5000", "AdvancedStacking1", "Global inventory slots hold 800." },
+		new[] { "AdvancedStacking2", "Advanced Stacking II", "5000", "AdvancedStacking1", "Global inventory slots hold 400." },
+		new[] { "AdvancedStacking3", "Advanced Stacking III", "10000", "AdvancedStacking2", "Global inventory slots hold 800." },
 	};
 
 	const string Tutorial =
@@ -268,9 +269,7 @@ public static class GameData
 		GameObject go = Host.CreatePrefab(id);
 		go.layer = LayerMask.NameToLayer("Item");
 		go.AddComponent<SpriteRenderer>().sprite = Kit.Sprite(id);
-		// 0.34 rather than 0.3: a belt reaches an item on its lane only while its 0.35 circle touches the box, and
-		// a 0.3 box leaves a gap between two belts that a 1/60 s step does not cross.
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.34f, 0.34f);
+		go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
 		ItemData item = go.AddComponent<ItemData>();
 		item.ID = id;
 		item.Name = (string)row[1];

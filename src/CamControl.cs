@@ -12,7 +12,7 @@ public class CamControl : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         float zoom = Input.GetAxis("Mouse ScrollWheel");
-        Camera.main.orthographicSize -= zoom;
+        Camera.main.orthographicSize = Mathf.Max(1f, Camera.main.orthographicSize - zoom);
         // Edge panning on the left and right edges also shifts vertically: 0.1 sideways plus 0.04
         // per frame, so speed depends on frame rate.
         if (Input.mousePosition.x < 1)

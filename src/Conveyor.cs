@@ -26,7 +26,11 @@ public class Conveyor : Machinery {
     /// distance of its leading edge.
     /// </summary>
     private float ItemSeperationDistance = 0.02f;
-    private float conveyorSearchRadius = 0.35f;
+    /// <summary>
+    /// Reaches an item on either lane up to the tile's end (0.5 along the belt), so the next
+    /// conveyor of a straight run picks up where this one lets go.
+    /// </summary>
+    private float conveyorSearchRadius = 0.4f;
     /// <summary>
     /// Lane offset from the conveyor centre; items further out than this are snapped back onto the
     /// lane line, and deliveries are placed at this offset.

@@ -110,7 +110,7 @@ public class GUIManager2d : MonoBehaviour {
                 gd.Highlight();
             }
 
-            if (Input.GetMouseButtonDown(0)) {
+            if (Input.GetMouseButtonDown(0) && EventSystem.current.IsPointerOverGameObject() == false) {
 
                 // If any tile in the block is already owned, the whole purchase is dropped and
                 // nothing is charged.

@@ -63,6 +63,7 @@ public class GameDataManager : MonoBehaviour
 		StoredEntities = new List<IDQuantityRecord>();
 
 		Time.timeScale = TimeScale;
+		gameSpeed = TimeScale;
 		StartTime = Time.realtimeSinceStartup;
 
 		PlayTime = 0;
@@ -112,7 +113,9 @@ public class GameDataManager : MonoBehaviour
 			TimeElapsed += Time.deltaTime;
 		}
 
+		// Each frame adds the real time since the last one
 		PlayTime = PlayTime + (Time.realtimeSinceStartup - StartTime);
+		StartTime = Time.realtimeSinceStartup;
 
 		// Runs every frame. The count guards make each upgrade happen once, and the larger tiers
 		// go last so the slot count only grows: 2 to 4 to 8 to 16.
@@ -136,7 +139,7 @@ public class GameDataManager : MonoBehaviour
 		{
 			GlobalInventorySlotCapacity = 400;
 		}
-		if (ResearchDB.instance.GetResearchByID("AdvancedStacking2").isResearched && GlobalInventorySlotCapacity < 800)
+		if (ResearchDB.instance.GetResearchByID("AdvancedStacking3").isResearched && GlobalInventorySlotCapacity < 800)
 		{
 			GlobalInventorySlotCapacity = 800;
 		}
@@ -168,6 +171,7 @@ public class GameDataManager : MonoBehaviour
 		{
 			Time.timeScale = 1f;
 		}
+		gameSpeed = Time.timeScale;
 	}
 	public void NormalSpeedGame()
 	{
@@ -264,10 +268,10 @@ public class GameDataManager : MonoBehaviour
 
 		GameMapManager_2d.instance.SetBlockPointsFromSavedState(s.BlockPointsSerializable);
 
-		// load researches
+		// load researches; one the save does not know stays unresearched
 		foreach (ResearchData d in ResearchDB.instance.AllResearches)
 		{
-			d.isResearched = s.allResearchStates[d.ID];
+			s.allResearchStates.TryGetValue(d.ID, out d.isResearched);
 		}
 	}
 
@@ -403,7 +407,7 @@ public class GameDataManager : MonoBehaviour
 			for (int i = 0; i < cycles; i++)
 			{
 				StorageSlot newSlot = new StorageSlot();
-				newSlot.SlotNumber = GlobalInventoryContent.Count + i;
+				newSlot.SlotNumber = GlobalInventoryContent.Count;
 				GlobalInventoryContent.Add(newSlot);
 			}
 		}

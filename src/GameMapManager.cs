@@ -76,15 +76,15 @@ public class GameMapManager : MonoBehaviour {
     /// <summary>
     /// This paints a row of width cells and a column of length cells from p, then repeats from p +
     /// (1,1) with both reduced by one. Equal sizes fill the square: 5 and 5 colour a 5x5 block. The
-    /// recursion stops once both reach 0.
+    /// recursion stops once both reach 0; cells past the grid's edge are left out.
     /// </summary>
     void SelectGridArea(int width, int length, DiamondPoint p) {
         // for width
-        for (int i = 0; i < width; i++) {
+        for (int i = 0; i < width && grid.Contains(p.MoveBy(new DiamondPoint(i,0))); i++) {
             grid[p.MoveBy(new DiamondPoint(i,0))].GetComponentInChildren<SpriteRenderer>().color = Color.green;
         }
 
-        for (int i = 0; i < length; i++) {
+        for (int i = 0; i < length && grid.Contains(p.MoveBy(new DiamondPoint(0,i))); i++) {
             grid[p.MoveBy(new DiamondPoint(0,i))].GetComponentInChildren<SpriteRenderer>().color = Color.green;
         }
 

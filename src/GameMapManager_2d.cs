@@ -58,8 +58,9 @@ public class GameMapManager_2d : MonoBehaviour {
 	private RectGrid<GameObject> grid;
 	private IMap3D<RectPoint> map;
 	private GameObject gridRoot;
-	public int gridWidth = 50;
-	public int gridHeight = 50;
+	// Three blocks a row fit in 110 tiles; the fourth row reaches row 109, whose walls look one row further up
+	public int gridWidth = 110;
+	public int gridHeight = 112;
 
 	public List<GridPointData> AllGridPointData;
 	/// <summary>
@@ -492,9 +493,10 @@ public class GameMapManager_2d : MonoBehaviour {
 				//Random Stuff At defined Chances;;
 
 				int FloorStuffRandomInt = RandomHelper.Range(f.GridPoint.X,f.GridPoint.Y,120,FloorStuff.Length * 6 + 1);
-				// The draw is keyed on the tile's coordinates and a fixed seed, so the same tile
-				// always gets the same decoration across redraws.
+				// The draws are keyed on the tile's coordinates and a fixed seed, so the same tile
+				// always gets the same decoration across redraws; one plain tile in three gets one.
 				int IsStuffUsedRandomInt = RandomHelper.Range(f.GridPoint.X,f.GridPoint.Y,120,3);
+				if(IsStuffUsedRandomInt == 0)
 				for(int i=0; i<this.FloorStuff.Length -1; i++)
 				{
 					if(FloorStuffRandomInt >= this.FloorStuff.Length - 1)
@@ -520,9 +522,9 @@ public class GameMapManager_2d : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Block origins start at x = 5 and step by 35 while x &lt; gridWidth. With width 50 that gives
-	/// x = 5 and 40, so two blocks per row. Rows sit at y = 5, 33, 61 and 89, and block indices run
-	/// 0 to 7 in row order. The index advances even when CreateShape adds nothing for an origin
+	/// Block origins start at x = 5 and step by 35 while x &lt; gridWidth. With width 110 that gives
+	/// x = 5, 40 and 75, so three blocks per row. Rows sit at y = 5, 33, 61 and 89, and block indices
+	/// run 0 to 11 in row order. The index advances even when CreateShape adds nothing for an origin
 	/// outside the grid.
 	/// </summary>
 	public void SetupNewMap() {

@@ -198,7 +198,7 @@ public class ItemUIPanelManager : MonoBehaviour {
 
 		// Sets the scroll content to the computed height and scrolls back to the top.
 		ContentHolder.GetComponent<RectTransform>().sizeDelta = new Vector2 (ContentHolder.GetComponent<RectTransform>().rect.width, height);
-		ContentHolder.anchoredPosition = new Vector3 (ContentHolder.position.x, 0, ContentHolder.position.z);
+		ContentHolder.anchoredPosition = new Vector3 (ContentHolder.anchoredPosition.x, 0, ContentHolder.position.z);
 
 		gameObject.SetActive (true);
 		InfoAreaItems.gameObject.SetActive (true);

@@ -10,7 +10,7 @@ public class Loan {
 	public double Balance;
 	public double DailyPayment;
     public bool Taken;
-	private int PaymentCounter; // number of payments paid since loan activated
+	public int PaymentCounter; // number of payments paid since loan activated
 
 	// Static method that creates a random Loan
 	public static Loan GetNewLoan() {

@@ -314,7 +314,7 @@ public class MainControlsManager : MonoBehaviour
             imgGI_InLock.SetActive(false);
         }
         //GlobalInventory Output
-        if (!EntityDB.instance.getEntityByID("GlobalInventoryInput").GetComponent<Machinery>().IsLockedByResearch())
+        if (!EntityDB.instance.getEntityByID("GlobalInventoryOutput").GetComponent<Machinery>().IsLockedByResearch())
         {
             btnGlobalInvOut.interactable = true;
             imgGI_OutLock.SetActive(false);

@@ -38,6 +38,7 @@ public class MainMenuManager : MonoBehaviour {
 	private bool isSaveMenu;
 	private string currentSelectedSaveRecordPath;
 	private string currentSelectedSaveRecordFileNameOnly;
+	private Texture2D screenShotTexture;//of the shown record, let go when another record is shown
 
 	void Awake()
 	{
@@ -113,6 +114,12 @@ public class MainMenuManager : MonoBehaviour {
 		tex.LoadImage(bytes);
 		
 		Sprite newSpt = Sprite.Create(tex,new Rect(0,0,tex.width,tex.height),new Vector2(0.5f,0.5f));
+		if(screenShotTexture != null)
+		{
+			Destroy(imgScreenShot.sprite);
+			Destroy(screenShotTexture);
+		}
+		screenShotTexture = tex;
 		
 		imgScreenShot.sprite = newSpt;
 		imgScreenShot.gameObject.SetActive(true);

@@ -195,10 +195,12 @@ public class ProductionMachine : Machinery {
 				}
 				
 			}
-			if(ProductionItem == null && animator != null)
+			// A recipe cleared or changed mid-craft leaves nothing to craft, so the effects stop
+			if(ProductionItem == null || !CanProduce())
 			{
-				animator.SetBool("Working" , false );
-				
+				if(animator != null) animator.SetBool("Working" , false );
+				if(machineParticle != null) machineParticle.gameObject.SetActive(false);
+				if(audio != null && audio.isPlaying) audio.Stop();
 			}
 			
 		}

@@ -229,10 +229,21 @@ public class SaveManager : MonoBehaviour {
 		{
 
 			BinaryFormatter Bf = new BinaryFormatter();
-			FileStream File = System.IO.File.Open(saveFilePath,FileMode.Open);
+			Bf.Binder = new SaveFileBinder();
+			using FileStream File = System.IO.File.Open(saveFilePath,FileMode.Open);
 
-			
-			ArrayList t = (ArrayList)Bf.Deserialize(File);
+			ArrayList t;
+			try
+			{
+				t = (ArrayList)Bf.Deserialize(File);
+			}
+			catch(Exception e)
+			{
+				//A file that can't be read leaves the new map as it is
+				WriteExceptionData(e,"Load: 0000");
+				AudioListener.volume = 1f;
+				return;
+			}
 			File.Close();
 
 
@@ -346,7 +357,7 @@ public class SaveManager : MonoBehaviour {
 			WorldUIManager.instance.UpdateButtonActiveState(GameDataManager.instance.CurrentUnlockedBlocks.ToArray());
 
 			AudioListener.volume = 1f;
-			Time.timeScale = 1;
+			GameDataManager.instance.NormalSpeedGame();
 		}
 	}
 	//Loading from saved path or new game
@@ -377,7 +388,8 @@ public class SaveManager : MonoBehaviour {
 		if(File.Exists(saveFilePath))
 		{
 			BinaryFormatter Bf = new BinaryFormatter();
-			FileStream File = System.IO.File.Open(saveFilePath,FileMode.Open);
+			Bf.Binder = new SaveFileBinder();
+			using FileStream File = System.IO.File.Open(saveFilePath,FileMode.Open);
 			ArrayList ArrayL = (ArrayList)Bf.Deserialize(File);
 			File.Close();
 			gameInfo = (GameDataState)ArrayL[0];
@@ -462,5 +474,30 @@ public class SaveManager : MonoBehaviour {
 		DeviceLogWriter.Close();
 		
 		DeviceLogStream.Close();
+	}
+}
+//Lets a save file name only the types a save holds: the game's own state classes, and the core
+//collections and values they are made of
+class SaveFileBinder : System.Runtime.Serialization.SerializationBinder
+{
+	static readonly Type[] CoreTypes = { typeof(ArrayList), typeof(List<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>), typeof(EqualityComparer<int>).Assembly.GetType("System.Collections.Generic.GenericEqualityComparer`1") };
+
+	public override Type BindToType(string assemblyName, string typeName)
+	{
+		Type type = Type.GetType(typeName + ", " + assemblyName, true);
+		if(!IsSaveType(type))
+		{
+			throw new System.Runtime.Serialization.SerializationException("Not a save type: " + typeName);
+		}
+		return type;
+	}
+
+	static bool IsSaveType(Type type)
+	{
+		if(type.IsArray)
+			return IsSaveType(type.GetElementType());
+		if(type.IsGenericType)
+			return CoreTypes.Contains(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsSaveType);
+		return type.IsPrimitive || type == typeof(string) || CoreTypes.Contains(type) || type.Assembly == typeof(SaveManager).Assembly;
 	}
 }

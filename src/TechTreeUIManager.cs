@@ -54,7 +54,7 @@ public class TechTreeUIManager : MonoBehaviour {
     InfoAreaTech.gameObject.SetActive(true);
     // Content is made 5000 units tall; the anchored y of 2500 below is half that height.
     ContentHolder.GetComponent<RectTransform>().sizeDelta = new Vector2(ContentHolder.GetComponent<RectTransform>().rect.width, 5000f);
-    ContentHolder.anchoredPosition = new Vector3(ContentHolder.position.x, 2500f, ContentHolder.position.z);
+    ContentHolder.anchoredPosition = new Vector3(ContentHolder.anchoredPosition.x, 2500f, ContentHolder.position.z);
     DisplayInfo(ResearchDB.instance.GetMainParentResearch().ID);
     // Reopens the overlay that OverlayPanelManager deactivated once initialization finished.
     OverlayPanelManager.instance.gameObject.SetActive(true);

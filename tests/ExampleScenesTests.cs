@@ -108,6 +108,10 @@ public class ExampleScenesTests
 		Assert.Equal(Color.green, Shown("GameMapManager/(10, 20)"));
 		Assert.NotEqual(Color.green, Shown("GameMapManager/(15, 20)"));
 		Assert.NotEqual(Color.green, Shown("GameMapManager/(9, 20)"));
+		// Near the grid's edge the area stops at the edge
+		Host.Execute("mouse GameMapManager/(48, 48)");
+		Host.Execute("click");
+		Assert.Equal(Color.green, Shown("GameMapManager/(49, 49)"));
 	}
 
 	[Fact]

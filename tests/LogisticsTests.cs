@@ -99,7 +99,7 @@ public class LogisticsTests : GameTest
 		for (int i = 2; i < items.Count; i++)
 		{
 			Assert.Equal(0.75f, items[i].transform.position.x);
-			Assert.InRange(items[i - 1].transform.position.y - items[i].transform.position.y, 0.34f, 0.37f);
+			Assert.InRange(items[i - 1].transform.position.y - items[i].transform.position.y, 0.3f, 0.33f);
 		}
 
 		// Rotate from the entity panel clears what lies on and around the east belt

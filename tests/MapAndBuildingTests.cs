@@ -153,6 +153,9 @@ public class MapAndBuildingTests : GameTest
 		Run(At(55, 61), "click");
 		Assert.Equal(50000, Money);
 		Assert.False(Tile(55, 59).IsOwnedByPlayer);
+		// A click on a panel button lying over free tiles buys nothing
+		Run(At(20, 57), "enter Canvas/LayoutPanel/Width4", "click");
+		Assert.Equal(50000, Money);
 
 		// 4 × 4 tiles cost 2560: with less the mode ends and nothing lights up
 		GameDataManager.instance.Money = 2559;

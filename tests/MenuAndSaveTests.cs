@@ -150,6 +150,10 @@ public class MenuAndSaveTests : HostTest
 		Save("First");
 		Assert.True(File.Exists(SaveFile("First")));
 		Assert.True(File.Exists(SaveFile("First", ".png")));
+		// The speed and the real time played so far (about 0.3 s) are saved
+		GameDataState saved = SaveManager.instance.getGameSaveInfo(SaveFile("First"));
+		Assert.Equal(1f, saved.TimeScaleState);
+		Assert.InRange(saved.PlayTime, 0.1f, 0.5f);
 		Assert.Equal("First", Label(Record + "/Text"));
 		Assert.Single(Directory.GetFiles(Path.GetDirectoryName(SaveFile("First")), "*.fes"));
 	}
@@ -179,6 +183,7 @@ public class MenuAndSaveTests : HostTest
 		Assert.False(File.Exists(SaveFile("Auto_Save_1")));
 		Run("frames 20");
 		Assert.True(File.Exists(SaveFile("Auto_Save_1")));
+		Assert.Equal(3f, SaveManager.instance.getGameSaveInfo(SaveFile("Auto_Save_1")).TimeScaleState);
 		Run("frames 24000");
 		Assert.True(File.Exists(SaveFile("Auto_Save_3")));
 		Run("frames 12000");
@@ -215,6 +220,7 @@ public class MenuAndSaveTests : HostTest
 			"mouse 0.5 15.5", "frames 2", "click", "mouse 0.5 20.5", "frames 2", "click", "click 1", "press WorldCanvas/UnlockButton6");
 		string[] placed = Placed();
 		Assert.Equal(2, placed.Length);
+		ResearchDB.instance.GetResearchByID("Logistics").isResearched = true;
 		Run("key Escape");
 		Save("Game1");
 		Run("key Escape", "mouse 2.5 17.5", "key Space", "key R", "click", "click 1", "key Escape");
@@ -226,7 +232,16 @@ public class MenuAndSaveTests : HostTest
 
 		Run("press " + Panel + "QuitToMainMenuButton", "press " + Box + "YesButton");
 		Host.Find("SteamChecker").SetActive(false);
-		Run("frames 1", "press " + Panel + "LoadButton", "press " + Record, "press " + Sub + "SaveLoadButton", "frames 30");
+		Run("frames 1", "press " + Panel + "LoadButton", "press " + Record, "press " + Sub + "SaveLoadButton");
+		for (int i = 0; i < 60 && Scene != "Game"; i++)
+		{
+			Run("frames 1");
+		}
+		// A research the save does not know stays unresearched, and the saved ones load
+		ResearchDB.instance.AllResearches.Insert(0, new ResearchData { ID = "Newer", RequiredResearches = new string[0] });
+		Run("frames 29");
+		Assert.True(ResearchDB.instance.GetResearchByID("Logistics").isResearched);
+		Assert.False(ResearchDB.instance.GetResearchByID("Newer").isResearched);
 
 		Assert.Equal("Game", Scene);
 		Assert.Equal(money, GameDataManager.instance.Money);
@@ -268,5 +283,14 @@ public class MenuAndSaveTests : HostTest
 
 		Assert.Contains("Error Code: Save: 0004", File.ReadAllText(SaveFile("SaveError", ".txt")));
 		Assert.Equal(50000, SavedMoney("First"));
+
+		// A file that can't be read is noted too; the new game goes on, with sound
+		File.WriteAllText(SaveFile("First"), "not a save");
+		SaveManager.instance.Load(SaveFile("First"), 0);
+		Run("frames 30");
+		Assert.Contains("Error Code: Load: 0000", File.ReadAllText(SaveFile("SaveError", ".txt")));
+		Assert.False(SaveManager.instance.LoadingOverlay.activeSelf);
+		Assert.Equal(1f, AudioListener.volume);
+		Assert.Equal(new[] { 7 }, GameDataManager.instance.CurrentUnlockedBlocks);
 	}
 }

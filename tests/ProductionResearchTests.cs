@@ -172,6 +172,8 @@ public class ProductionResearchTests : GameTest
 		// The first item fills the info area; raw items show their import cost
 		Assert.Equal("Iron Ore", Label(ItemInfo + "txtInfoItemName"));
 		Assert.Equal("Import Cost: 10 $", Label(ItemInfo + "txtInfoImportCost"));
+		// The list is scrolled to the top and not moved sideways
+		Assert.Equal(Vector2.zero, Host.Find("Canvas/OverlayPanel/ScrollView/ItemsPanel").GetComponent<RectTransform>().anchoredPosition);
 		Assert.False(Active(ItemInfo + "txtInfoPrice"));
 
 		Run("press " + Item + "[17]/btnInfo");
@@ -232,6 +234,7 @@ public class ProductionResearchTests : GameTest
 	public void F6_TechTreeBuysAResearchWithEnoughPoints()
 	{
 		Run("press " + Bar + "TechTreeButton");
+		Assert.Equal(new Vector2(0, 2500), Host.Find("Canvas/OverlayPanel/ScrollView/TechTree/Content").GetComponent<RectTransform>().anchoredPosition);
 		Assert.Equal("Logistics", Label(TechInfo + "txtResearchName"));
 		Assert.Equal("100", Label(TechInfo + "txtPoints"));
 		Assert.Equal(Color.red, Host.Find(TechInfo + "txtPoints").GetComponent<Text>().color);
@@ -374,5 +377,12 @@ public class ProductionResearchTests : GameTest
 		Assert.True(data.CanGlobalInventoryAcceptItem("IronOre"));
 		Assert.Equal(0, data.AddContentToGlobalInventory("IronOre", 1600));
 		Assert.False(data.CanGlobalInventoryAcceptItem("IronOre"));
+		// The second tier holds 400 a slot, the third 800
+		ResearchDB.instance.GetResearchByID("AdvancedStacking2").isResearched = true;
+		Run("frames 1");
+		Assert.Equal(1, data.AddContentToGlobalInventory("IronOre", 3201));
+		ResearchDB.instance.GetResearchByID("AdvancedStacking3").isResearched = true;
+		Run("frames 1");
+		Assert.Equal(1, data.AddContentToGlobalInventory("IronOre", 6401));
 	}
 }

@@ -63,7 +63,7 @@ namespace Gamelogic.Grids.Examples
 				// Rescales raw noise so the lowest cell costs MinCost and the highest costs twice
 				// MinCost. With MinCost 1, a value halfway between min and max becomes 1.5.
 				d.MovementCost = WalkableCell.MinCost + WalkableCell.MinCost * (d.MovementCost - min) / (max - min);
-				d.Color = weightGradient.Evaluate((d.MovementCost - WalkableCell.MinCost) / (WalkableCell.MinCost + WalkableCell.MinCost));
+				d.Color = weightGradient.Evaluate((d.MovementCost - WalkableCell.MinCost) / WalkableCell.MinCost);
 			}
 
 			// The first and last enumerated points are the initial endpoints.
@@ -98,7 +98,7 @@ namespace Gamelogic.Grids.Examples
 		{
 			walkableGrid[clickedPoint].IsWalkable = !walkableGrid[clickedPoint].IsWalkable;
 
-			var newColor = walkableGrid[clickedPoint].IsWalkable ? weightGradient.Evaluate((walkableGrid[clickedPoint].MovementCost - WalkableCell.MinCost) / (WalkableCell.MinCost + WalkableCell.MinCost)) : blockedColor;
+			var newColor = walkableGrid[clickedPoint].IsWalkable ? weightGradient.Evaluate((walkableGrid[clickedPoint].MovementCost - WalkableCell.MinCost) / WalkableCell.MinCost) : blockedColor;
 
 			walkableGrid[clickedPoint].Color = newColor;
 		}
