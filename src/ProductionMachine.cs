@@ -195,8 +195,8 @@ public class ProductionMachine : Machinery {
 				}
 				
 			}
-			// A recipe cleared or changed mid-craft leaves nothing to craft, so the effects stop
-			if(ProductionItem == null || !CanProduce())
+			// Nothing to craft, e.g. a recipe cleared or changed mid-craft, so the effects stop
+			else
 			{
 				if(animator != null) animator.SetBool("Working" , false );
 				if(machineParticle != null) machineParticle.gameObject.SetActive(false);
